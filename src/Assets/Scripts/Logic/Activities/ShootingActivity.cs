@@ -1,0 +1,140 @@
+using UnityEngine;
+using System;
+
+
+public class ShootingActivity : BaseUnitActivity
+{
+  private float nextSwitchIn;
+  
+  public ShootingActivity( BaseUnit unit ) : base( unit )
+  {
+  }
+
+
+
+  public override void Update()
+  {
+    base.Update();
+    nextSwitchIn -= Time.deltaTime;
+
+    if( !blocked && !targetReached && isMoving )
+    {
+      Move();
+    }
+    
+    if( isMoving )
+    {
+      CheckObstacle();
+
+      if( isMoving && nextSwitchIn <= 0f )
+      {
+        if( StartShoot() )
+        {
+          isMoving = false;
+          CalcNextSwitch();
+        }
+        else if( !tooEarlyToShoot )
+        {
+          StartBlocked();
+        }
+      }
+    }
+    else if( isPreparing )
+    {
+      prepareTime -= Time.deltaTime;
+      if( prepareTime < 0f )
+      {
+        ShootDelegate( unit.sprite );
+      }
+    }
+    else if( isShooting )
+    {
+      nextShotIn -= Time.deltaTime;
+      if( nextShotIn <= 0f )
+      {
+        Shoot();
+      }
+
+      if( blocked )
+      {
+        CheckObstacle();
+      }
+
+      if( !blocked && !isMoving && nextSwitchIn <= 0f )
+      {
+        if( StartMove() )
+        {
+          CalcNextSwitch();
+        }
+        else if( !targetReached )
+        {
+          StartBlocked();
+        }
+      }
+    }
+    else
+    {
+      CheckObstacle();
+    }
+  }
+
+
+
+  public void CalcNextSwitch()
+  {
+    if( isMoving )
+    {
+      nextSwitchIn = unit.prototype.moveTime * UnityEngine.Random.Range( 0.8f, 1.2f );
+    }
+    else
+    {
+      nextSwitchIn = 999f;
+    }
+  }
+
+
+
+  public override void EndShoot()
+  {
+    base.EndShoot();
+
+    if( !HasObstacle() && StartMove() )
+    {
+      CalcNextSwitch();
+    }
+    else if( !targetReached )
+    {
+      StartBlocked();
+    }
+  }
+
+
+
+  public override void Reset()
+  {
+    base.Reset();
+
+    isMoving = true;
+    blocked = false;
+    nextShotIn = 0f;
+    
+    CalcNextSwitch();
+
+    float angle = (UnityEngine.Random.value - 0.5f) / 5f;
+    unit.moveVector = new Vector3( angle, -0.5f, 0f ).normalized;
+  }
+
+  public override void CopyFrom(BaseUnitActivity other)
+  {
+    type = other.type;
+    ShootingActivity act = other as ShootingActivity;
+
+    if (act != null)
+    {
+      isMoving = act.isMoving;
+      blocked = act.blocked;
+      nextShotIn = act.nextShotIn;
+      nextSwitchIn = act.nextSwitchIn;
+    }
+  }
+}
