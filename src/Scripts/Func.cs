@@ -3,7 +3,7 @@ using System.Text;
 
 using UnityEngine;
 
-public class Func:MonoBehaviour {
+public static class Func {
 	public static GameObject FindChild(GameObject pRoot, string pName) {
 		return pRoot.transform.FindChild(pName).gameObject;
 	}
@@ -15,14 +15,14 @@ public class Func:MonoBehaviour {
 		}
 	}
 	
-	public static void SetLayerRecursively(GameObject obj, int aLayer) {
+	public static void SetLayerRecursively(this GameObject obj, int aLayer) {
 		Transform[] array = obj.GetComponentsInChildren<Transform>();
 		foreach (Transform transform in array) {
 			transform.gameObject.layer = aLayer;
 		}
 	}
 	
-	public static string BreakText(string txt, int lineLength) {
+	public static string BreakText(this string txt, int lineLength) {
 		
 		StringBuilder builder = new StringBuilder();
 		txt = txt.Replace("\r\n","\n");

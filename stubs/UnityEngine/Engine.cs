@@ -50,7 +50,7 @@ namespace UnityEngine
 		public static GameObject MarkPrefab(GameObject go)
 		{
 			foreach (Transform t in go.transform.Hierarchy()) { t.gameObject.isPrefab = true; objects.Remove(t.gameObject); }
-			foreach (Component c in go.GetComponentsInChildren<Component>(true)) if (c is MonoBehaviour) behaviours.Remove((MonoBehaviour)c);
+			foreach (Component c in go.GetComponentsInChildren<Component>(true)) if (c is MonoBehaviour) behaviours.RemoveAll(x => ReferenceEquals(x, c));
 			return go;
 		}
 
@@ -175,7 +175,7 @@ namespace UnityEngine
 				Component c = o as Component;
 				if (c == null || c is Transform) { o.destroyed = true; return; }
 				Gone(c);
-				c.gameObject.components.Remove(c);
+				c.gameObject.components.RemoveAll(x => ReferenceEquals(x, c));
 				return;
 			}
 			foreach (Transform t in go.transform.Hierarchy().Reverse().ToList())
@@ -196,7 +196,7 @@ namespace UnityEngine
 				Send(b, "OnDestroy");
 			}
 			c.destroyed = true;
-			if (b != null) behaviours.Remove(b);
+			if (b != null) behaviours.RemoveAll(x => ReferenceEquals(x, b));
 		}
 
 		// ---------- Instantiate ----------

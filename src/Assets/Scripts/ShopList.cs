@@ -284,7 +284,7 @@ public class ShopList : MonoBehaviour {
         instance._ShowModal(text, item, yes, no, lineLength, btnTextScale, modalTextScale);
     }
 
-    public static void SetDisableButton(bool yesDisabled, bool noDisabled) {
+    public static void SetDisableButton(bool yesDisabled, bool noDisabled = false) {
         instance._SetDisableButton(yesDisabled, noDisabled);
     }
 

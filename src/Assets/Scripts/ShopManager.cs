@@ -639,7 +639,7 @@ public class ShopManager : MonoBehaviour
 				slots[i].SetIcon("none");
 			}
 
-			List<ShopItem> items = ItemInfo.GetBySlot(slots[i].slotType);
+			List<ShopItem> items = new List<ShopItem>(ItemInfo.GetBySlot(slots[i].slotType));
 
 			for (int j = 0; j < items.Count; j++) {
 				ShopItem item2 = items[j];

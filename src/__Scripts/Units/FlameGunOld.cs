@@ -107,7 +107,7 @@ public class FlameGunOld : Gun
 			a += Time.deltaTime;
 			if (a > hurtTime) {
 				a = 0;		
-				if(u.Type==BaseUnit.UnitType.INFANTRY)
+				if(u.Type==UnitTypeEnum.Infantry)
 					u.Hit(damageInfantry, this);
 				else
 					u.Hit(damageVehicle, this);

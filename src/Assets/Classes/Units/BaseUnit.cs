@@ -434,7 +434,7 @@ public class BaseUnit : MonoBehaviour {
 		}
 	}
 
-	public virtual int Hit(int damage, Gun gun, Bullet bullet) {
+	public virtual int Hit(int damage, Gun gun, Bullet bullet = null) {
 		return Hit(damage, gun, bullet, false, 0f, 0f, 0f);
 	}
 
@@ -460,7 +460,7 @@ public class BaseUnit : MonoBehaviour {
 			Die(gun, bullet, forceExplosion, explX, explY, explRadius);
 		} else {
 			if(prototype.type == UnitTypeEnum.Vehicle) {
-				if(gun != null && (gun.Item.slot == ItemSlots.Special || gun.ItemId == "tank_gun")) {
+				if(gun != null && (gun.Item.slot == SlotTypeEnum.SPECIAL_WEAPON || gun.ItemId == "tank_gun")) {
 					hitsToNextRicochet--;
 					if(hitsToNextRicochet <= 0) {
 						int nn = Random.Range(1,4);
@@ -530,7 +530,7 @@ public class BaseUnit : MonoBehaviour {
 		}
 	}
 
-	public virtual void Die(Gun gun, Bullet bullet) {
+	public virtual void Die(Gun gun = null, Bullet bullet = null) {
 		Die(gun, bullet, false, 0f, 0f, 0f);
 	}
 

@@ -112,7 +112,7 @@ public class FlameGun : Gun
 				a = 0;		
 				
 				BaseUnit unit=units[u];
-				if(unit.Type==BaseUnit.UnitType.INFANTRY)
+				if(unit.Type==UnitTypeEnum.Infantry)
 					unit.Hit(damageInfantry, this);
 				else
 					unit.Hit(damageVehicle, this);

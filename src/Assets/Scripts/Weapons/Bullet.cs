@@ -151,7 +151,7 @@ public class Bullet : MonoBehaviour, Poolable
 		{
 			if (targetUnit != null)
 			{
-				if (targetUnit.Type == UnitType.Infantry)
+				if (targetUnit.Type == UnitTypeEnum.Infantry)
 				{
 					targetUnit.Hit(damageInfantry, gun, this);
 				}
@@ -195,7 +195,7 @@ public class Bullet : MonoBehaviour, Poolable
 					BaseUnit enemy = possibleTargets[i].GetComponent<BaseUnit>();
 					if (enemy.parent == null)
 					{
-						if (enemy.Type == UnitType.Infantry)
+						if (enemy.Type == UnitTypeEnum.Infantry)
 						{
 							if (infKills < 4)
 							{

@@ -13,7 +13,7 @@ public static class SMUtils {
 		return null;
 	}
 	
-	public static Boolean HasAnim(AutoSpriteBase sprite, String name) {
+	public static Boolean HasAnim(this AutoSpriteBase sprite, String name) {
 		return GetAnim(sprite, name) != null;
 	}
 	

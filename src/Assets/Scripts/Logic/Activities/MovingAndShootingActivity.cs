@@ -110,7 +110,7 @@ public class MovingAndShootingActivity : BaseUnitActivity
     {
       unit.sprite.PlayAnim( "Move" );
     }
-    else if( unit.prototype.fireType == FireType.TANK )
+    else if( unit.prototype.fireType == UnitFireTypeEnum.TANK )
     {
       unit.sprite.StopAnim();
     }

@@ -84,7 +84,7 @@ public class TargetingTutorial : BaseTutorial {
   }
 
   public void SetBulletsLayer(int layer) {
-    foreach(var bullet in crosshair1.gun.bullets) {
+    foreach(Bullet bullet in crosshair1.gun.bullets) {
       bullet.SetLayer(layer);
     }
   }

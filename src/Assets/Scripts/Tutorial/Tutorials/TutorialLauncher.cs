@@ -65,7 +65,7 @@ public class TutorialLauncher : MonoBehaviour {
     }
   }
 
-  public static void UpdateForTut(string tutId, int val) {
+  public static void UpdateForTut(string tutId, int val = 1) {
     instance._UpdateForTut(tutId, val);
   }
 

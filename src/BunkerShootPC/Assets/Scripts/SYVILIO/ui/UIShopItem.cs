@@ -247,11 +247,11 @@ public class UIShopItem : UIFadingButton
 		{
 			if (slot == SlotEnum.BUNKER_MOD)
 			{
-				equip = UIFadingButton.create(spriteManager, "bttn_equip_" + TextManager.language + ".png", "bttn_equip_highlighted_" + TextManager.language + ".png", 0, 0, 38, 0.25f);
+				equip = UIFadingButton.create(manager, "bttn_equip_" + TextManager.language + ".png", "bttn_equip_highlighted_" + TextManager.language + ".png", 0, 0, 38, 0.25f);
 			}
 			else
 			{
-				equip = UIFadingButton.create(spriteManager, "bttn_equip.png", "bttn_equip_highlighted.png", 0, 0, 38, 0.25f);
+				equip = UIFadingButton.create(manager, "bttn_equip.png", "bttn_equip_highlighted.png", 0, 0, 38, 0.25f);
 			}
 			equip.setSize( this.height * 0.656f, this.height * 0.3f );
 			equip.parentUIObject = this;
@@ -328,7 +328,7 @@ public class UIShopItem : UIFadingButton
 		}
 	}
 	
-	public void SetEquipped(bool equipped, bool refresh)
+	public void SetEquipped(bool equipped, bool refresh = false)
 	{
 		Debug.Log ( shopItem.id + ": " + equipped );
 		

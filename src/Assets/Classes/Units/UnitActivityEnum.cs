@@ -1,0 +1,7 @@
+public enum UnitActivityEnum {
+	Moving,
+	Shooting,
+	MovingAndShooting,
+	Kamikaze,
+	Truck
+}

@@ -1,0 +1,127 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// A group of units that moves and fights together. The group has no sprite and no collider of its own:
+/// its members have them, and the group activity drives them.
+/// </summary>
+public class UnitGroup : BaseUnit {
+	public List<BaseUnit> members = new List<BaseUnit>();
+	public float memberSpacing = 40f;
+
+	protected override void Start() {
+		trans = transform;
+	}
+
+	protected override void Update() {
+		base.Update();
+		if (dead && enabled && members.Count == 0 && AllMembersGone()) {
+			SetActive(false);
+		}
+	}
+
+	List<BaseUnit> former = new List<BaseUnit>();
+
+	bool AllMembersGone() {
+		foreach (BaseUnit m in former) {
+			if (m.enabled) {
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Takes count units of the type as members and gives the group the activity that fits them.
+	/// </summary>
+	public void Init(UnitNameEnum type, int count, float startAngle, SpriteManager spriteManager, bool forceNew) {
+		members.Clear();
+		former.Clear();
+		for (int i = 0; i < count; i++) {
+			BaseUnit member = UnitCache.GetElement(type, spriteManager, forceNew);
+			member.parent = this;
+			member.id = Random.Range(1, 9999999);
+			members.Add(member);
+			former.Add(member);
+		}
+		prototype = members[0].prototype;
+		life = prototype.baseLife * count;
+		speed = prototype.baseSpeed;
+		ResetPosition();
+		InitMembersPos((int)startAngle);
+
+		activity = null;
+		switch (prototype.activity) {
+		case UnitActivityEnum.Kamikaze:
+			activity = new GroupKamikazeActivity(this);
+			break;
+		case UnitActivityEnum.Shooting:
+			activity = new GroupShootingActivity(this);
+			break;
+		case UnitActivityEnum.MovingAndShooting:
+			activity = new GroupMovingAndShootingActivity(this);
+			break;
+		default:
+			activity = new GroupMovingActivity(this);
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Lays the members out on a ring around the group, starting at startAngle degrees (a random angle when negative).
+	/// </summary>
+	public void InitMembersPos(int startAngle) {
+		float angle = startAngle < 0 ? Random.Range(0f, 360f) : startAngle;
+		float step = 360f / Mathf.Max(members.Count, 1);
+		float radius = members.Count > 1 ? memberSpacing : 0f;
+		for (int i = 0; i < members.Count; i++) {
+			float a = (angle + i * step) * Mathf.Deg2Rad;
+			Vector3 pos = transform.position;
+			pos.x += Mathf.Cos(a) * radius;
+			pos.y += Mathf.Sin(a) * radius * 0.6f;
+			members[i].transform.position = pos;
+		}
+	}
+
+	/// <summary>
+	/// A member died: once none is left, the group is dead too.
+	/// </summary>
+	public void RemoveMember(BaseUnit member) {
+		members.RemoveAll(m => ReferenceEquals(m, member));
+		if (members.Count == 0 && !dead) {
+			Die(null, null);
+		}
+	}
+
+	public override void Die(Gun gun, Bullet bullet, bool forceExplosion, float explX, float explY, float explRadius) {
+		if (dead) {
+			return;
+		}
+		dead = true;
+		GameManager.Killed(this);
+	}
+
+	public override void ResetPosition() {
+		transform.position = new Vector3(Random.value * ScreenInfo.Width * 0.9f - ScreenInfo.Width * 0.45f, ScreenInfo.Height / 2 + memberSpacing * 2, UnitSpawner.UNIT_Z);
+	}
+
+	public override void UpdateScale() {
+		for (int i = 0; i < members.Count; i++) {
+			members[i].UpdateScale();
+		}
+	}
+
+	public override void Reset() {
+		parent = null;
+		dead = false;
+		paused = false;
+		nextShotIn = 0;
+		fadingAfterDeath = false;
+		deathAnimIn = -1;
+		deathAnimStarted = false;
+		delayedHit = false;
+		members.Clear();
+		activity = null;
+		transform.rotation = Quaternion.identity;
+	}
+}

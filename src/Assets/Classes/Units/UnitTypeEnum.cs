@@ -1,0 +1,4 @@
+public enum UnitTypeEnum {
+	Infantry,
+	Vehicle
+}
