@@ -88,9 +88,9 @@ namespace UnityEngine
 			if (pendingScene == null) return;
 			string scene = pendingScene;
 			pendingScene = null;
-			foreach (GameObject g in objects.Where(g => g.transform.parent == null && !g.dontDestroy && !g.destroyed).ToList()) DestroyNow(g);
 			Action builder;
 			if (!builders.TryGetValue(scene, out builder)) { if (SceneMissing != null) SceneMissing(scene); return; }
+			foreach (GameObject g in objects.Where(g => g.transform.parent == null && !g.dontDestroy && !g.destroyed).ToList()) DestroyNow(g);
 			Application.loadedLevelName = scene;
 			building++;
 			try { builder(); }

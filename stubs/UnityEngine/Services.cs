@@ -175,10 +175,12 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0) { float v; return float.TryParse(Get(key), NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Get(key) ?? defaultValue; }
 
+		static string Escape(string s) { return s.Replace("%", "%25").Replace("\t", "%09").Replace("\n", "%0A").Replace("\r", "%0D"); }
+
 		public static void Save()
 		{
 			if (file == null) return;
-			File.WriteAllLines(file, Values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
+			File.WriteAllLines(file, Values.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)));
 		}
 	}
 

@@ -1,0 +1,120 @@
+// The host's input commands and the screen listing that "show" prints.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+	/// <summary>Runs one command; returns what it has to say (empty for most).</summary>
+	public static string Run(string line)
+	{
+		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		switch (w[0])
+		{
+			case "tap":
+				Vector2 p = w.Length == 3 ? new Vector2(F(w[1]), F(w[2])) : Locate(line.Substring(4).Trim());
+				Tap(p.x, p.y);
+				return "";
+			case "drag":
+				Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4]));
+				return "";
+			case "key":
+				Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+				return "";
+			case "wait":
+				Engine.RunSeconds(F(w[1]));
+				return "";
+			case "show":
+				return Show();
+			default:
+				throw new ArgumentException("unknown command: " + w[0]);
+		}
+	}
+
+	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	public static void Tap(float x, float y)
+	{
+		Input.Press(x, y);
+		Engine.RunFrames(1);
+		Input.Release(x, y);
+		Engine.RunFrames(1);
+	}
+
+	public static void Drag(float x1, float y1, float x2, float y2)
+	{
+		Input.Press(x1, y1);
+		Engine.RunFrames(1);
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.MoveTo(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10);
+			Engine.RunFrames(1);
+		}
+		Input.Release(x2, y2);
+		Engine.RunFrames(1);
+	}
+
+	public static void Key(KeyCode key)
+	{
+		Input.KeyDown(key);
+		Engine.RunFrames(1);
+		Input.KeyUp(key);
+		Engine.RunFrames(1);
+	}
+
+	/// <summary>Where a named object, or a UI text, is on screen (pixels from the bottom left).</summary>
+	public static Vector2 Locate(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go != null) return ScreenOf(go.transform.position);
+		UITextInstance text = UITexts().FirstOrDefault(t => t.text == name);
+		if (text != null) return UIScreen(text, true);
+		throw new ArgumentException("nothing called " + name + " on screen");
+	}
+
+	public static Vector2 ScreenOf(Vector3 world)
+	{
+		Camera cam = Camera.main;
+		return cam == null ? Vector2.zero : (Vector2)cam.WorldToScreenPoint(world);
+	}
+
+	static Vector2 UIScreen(UIObject o, bool center)
+	{
+		Vector2 p = o.screenPosition;
+		if (center) p += new Vector2(o.width / 2, o.height / 2);
+		return new Vector2(p.x, Screen.height - p.y);
+	}
+
+	static System.Collections.Generic.IEnumerable<UITextInstance> UITexts()
+	{
+		return UnityEngine.Object.FindObjectsOfType<UIToolkit>().SelectMany(t => t.Elements).OfType<UITextInstance>()
+			.Where(t => t.visible && !string.IsNullOrEmpty(t.text.Trim()));
+	}
+
+	static string At(Vector2 p) { return string.Format(CultureInfo.InvariantCulture, "({0:0}, {1:0})", p.x, p.y); }
+
+	/// <summary>The scene, the visible texts and the tappable buttons, with their screen positions.</summary>
+	public static string Show()
+	{
+		StringBuilder s = new StringBuilder("scene " + Application.loadedLevelName + "\n");
+		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+		{
+			Renderer r = t.renderer;
+			if (string.IsNullOrEmpty(t.text.Trim()) || (r != null && (!r.enabled || r.sharedMaterial != null && r.sharedMaterial.color.a <= 0))) continue;
+			s.AppendLine("  text " + At(ScreenOf(t.transform.position)) + " " + t.text.Replace("\n", " / "));
+		}
+		foreach (UITextInstance t in UITexts())
+			s.AppendLine("  text " + At(UIScreen(t, true)) + " " + t.text.Replace("\n", " / "));
+		foreach (GameObject b in GameObject.FindGameObjectsWithTag("Button"))
+		{
+			AutoSpriteBase sprite = b.GetComponent<AutoSpriteBase>();
+			if (sprite != null && sprite.IsHidden()) continue;
+			s.AppendLine("  button " + At(ScreenOf(b.transform.position)) + " " + b.name);
+		}
+		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIToolkit>().SelectMany(t => t.Elements).OfType<UIButton>().Where(b => b.visible && !b.disabled))
+			s.AppendLine("  button " + At(UIScreen(b, true)) + " " + b.imageName);
+		return s.ToString().TrimEnd();
+	}
+}
