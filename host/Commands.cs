@@ -93,7 +93,14 @@ public static class Commands
 			.Where(t => t.visible && !string.IsNullOrEmpty(t.text.Trim()));
 	}
 
+	static bool OnScreen(Vector2 p) { return p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height; }
+
 	static string At(Vector2 p) { return string.Format(CultureInfo.InvariantCulture, "({0:0}, {1:0})", p.x, p.y); }
+
+	static void Line(StringBuilder s, string kind, Vector2 p, string what)
+	{
+		if (OnScreen(p)) s.AppendLine("  " + kind + " " + At(p) + " " + what.Replace("\n", " / "));
+	}
 
 	/// <summary>The scene, the visible texts and the tappable buttons, with their screen positions.</summary>
 	public static string Show()
@@ -103,18 +110,20 @@ public static class Commands
 		{
 			Renderer r = t.renderer;
 			if (string.IsNullOrEmpty(t.text.Trim()) || (r != null && (!r.enabled || r.sharedMaterial != null && r.sharedMaterial.color.a <= 0))) continue;
-			s.AppendLine("  text " + At(ScreenOf(t.transform.position)) + " " + t.text.Replace("\n", " / "));
+			Line(s, "text", ScreenOf(t.transform.position), t.text);
 		}
 		foreach (UITextInstance t in UITexts())
-			s.AppendLine("  text " + At(UIScreen(t, true)) + " " + t.text.Replace("\n", " / "));
-		foreach (GameObject b in GameObject.FindGameObjectsWithTag("Button"))
-		{
-			AutoSpriteBase sprite = b.GetComponent<AutoSpriteBase>();
-			if (sprite != null && sprite.IsHidden()) continue;
-			s.AppendLine("  button " + At(ScreenOf(b.transform.position)) + " " + b.name);
-		}
+			Line(s, "text", UIScreen(t, true), t.text);
+		foreach (string tag in new[] { "Button", "Enemy", "Medal" })
+			foreach (GameObject b in GameObject.FindGameObjectsWithTag(tag))
+			{
+				AutoSpriteBase sprite = b.GetComponent<AutoSpriteBase>();
+				BaseUnit unit = b.GetComponent<BaseUnit>();
+				if ((sprite != null && sprite.IsHidden()) || (unit != null && unit.dead)) continue;
+				Line(s, tag.ToLower(), ScreenOf(b.transform.position), b.name);
+			}
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIToolkit>().SelectMany(t => t.Elements).OfType<UIButton>().Where(b => b.visible && !b.disabled))
-			s.AppendLine("  button " + At(UIScreen(b, true)) + " " + b.imageName);
+			Line(s, "button", UIScreen(b, true), b.imageName);
 		return s.ToString().TrimEnd();
 	}
 }

@@ -23,6 +23,8 @@ public static partial class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("MainMenu", MainMenu);
+		Engine.RegisterScene("Game", Game);
+		Engine.RegisterScene("Ending", Ending);
 	}
 
 	// ---------- MainMenu: the persistent objects and the menu ----------
@@ -51,6 +53,15 @@ public static partial class Scenes
 		MenuButton("Survival", 0, 0).scene = "Survival";
 		MenuButton("Store", 0, -100).scene = "InApps";
 		Tagged(Obj("Leaderboards", new Vector3(0, -200, 0)), "Button", 300, 80);
+		Add<MainMenuButtonChecker>("MainMenuButtonChecker");
+	}
+
+	// ---------- Ending: after the last location; nothing of it is in src but the way back ----------
+
+	static void Ending()
+	{
+		MainCamera();
+		MenuButton("MainMenu", 0, 0).scene = "MainMenu";
 		Add<MainMenuButtonChecker>("MainMenuButtonChecker");
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +31,41 @@ public static class Harness
 		Scenes.Start();
 		Engine.SceneLoaded += ScenesAsked.Add;
 		Engine.SceneMissing += ScenesAsked.Add;
+	}
+
+	/// <summary>The Game scene of a location and phase, its tutorials and unit popups already seen, with a fixed random seed.</summary>
+	public static void StartBattle(string prefs, int level = 0, int day = 0)
+	{
+		Start(prefs);
+		UnityEngine.Random.InitState(7);
+		foreach (string t in new[] { "targeting", "medal", "multitargeting", "grenade", "artillery" }) PlayerInfo.SetTutorialDone(t, true);
+		foreach (UnitNameEnum u in Enum.GetValues(typeof(UnitNameEnum))) PlayerInfo.SetPopupDone(u.ToString(), true);
+		PlayerInfo.UnlockLevel(level);
+		PlayerInfo.CurrentLevel = level;
+		PlayerInfo.SetLevelDay(level, day);
+		Application.LoadLevel("Game");
+		Engine.RunFrames(1);
+	}
+
+	/// <summary>Plays as a player: every half second taps a medal, or else the living enemy nearest the bunker.</summary>
+	public static void Fight(Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds && !done(); t += 0.5f)
+		{
+			Wait(0.5f);
+			GameObject medal = GameObject.FindGameObjectsWithTag("Medal").FirstOrDefault(m => GameManager.IsOnScreen(m.transform.position));
+			BaseUnit enemy = GameObject.FindGameObjectsWithTag("Enemy").Select(g => g.GetComponent<BaseUnit>())
+				.Where(u => !u.dead && GameManager.IsOnScreen(u.transform.position) && u.transform.position.y < 380)
+				.OrderBy(u => u.transform.position.y).FirstOrDefault();
+			if (medal != null) TapAt(medal.transform.position);
+			else if (enemy != null) TapAt(enemy.transform.position);
+		}
+	}
+
+	public static void TapAt(Vector3 world)
+	{
+		Vector2 p = Commands.ScreenOf(world);
+		Commands.Tap(p.x, p.y);
 	}
 
 	public static void Tap(string name) { Commands.Run("tap " + name); }

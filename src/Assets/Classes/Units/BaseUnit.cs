@@ -409,6 +409,7 @@ public class BaseUnit : MonoBehaviour {
 
 	public static bool IsSpawnedInGroups(UnitNameEnum type) {
 		switch(type) {
+		case UnitNameEnum.SOLDIER_1:
 		case UnitNameEnum.AaTruck:
 		case UnitNameEnum.AaTruckHeadOn:
 		case UnitNameEnum.Sherman:

@@ -25,7 +25,7 @@ public class UnitFactory : MonoBehaviour {
 		new UnitType(UnitNameEnum.MORTAR, INF, SHO, BUL, 20, 30, 20, 0, 2, 1f, 4f, 1.5f, 4f, 4, 12, 25),
 		new UnitType(UnitNameEnum.ARMOURED_1, VEH, MAS, TNK, 120, 25, 4, 0, 10, 0.5f, 1f, 1f, 4f, 5, 20, 40),
 		new UnitType(UnitNameEnum.ARMOURED_2, VEH, MAS, TNK, 160, 25, 5, 0, 10, 0.5f, 1f, 1f, 4f, 6, 22, 40),
-		new UnitType(UnitNameEnum.JEEP_1, VEH, MOV, BUL, 60, 55, 8, 0, 4, 1f, 1.5f, 0.5f, 3f, 4, 15, 40),
+		new UnitType(UnitNameEnum.JEEP_1, VEH, MOV, BUL, 40, 55, 8, 0, 4, 1f, 1.5f, 0.5f, 3f, 4, 15, 40),
 		new UnitType(UnitNameEnum.JEEP_2, VEH, MAS, TNK, 80, 50, 4, 0, 8, 0.6f, 1f, 0.5f, 3f, 5, 18, 40),
 		new UnitType(UnitNameEnum.KAMIKAZE_TRUCK_1, VEH, KAM, BUL, 100, 45, 0, 150, 1, 1f, 1f, 0f, 0f, 6, 20, 40),
 		new UnitType(UnitNameEnum.MOUNTED_1, VEH, SHO, TNK, 80, 30, 4, 0, 10, 0.5f, 1f, 1f, 4f, 5, 18, 40),
@@ -35,7 +35,7 @@ public class UnitFactory : MonoBehaviour {
 		new UnitType(UnitNameEnum.TANK_3, VEH, SHO, BUL, 300, 18, 40, 0, 3, 1f, 4f, 1.5f, 5f, 14, 30, 50),
 		new UnitType(UnitNameEnum.TANK_4, VEH, SHO, BUL, 350, 18, 45, 0, 3, 1f, 4f, 1.5f, 5f, 16, 30, 50),
 		new UnitType(UnitNameEnum.TANK_5, VEH, SHO, BUL, 400, 16, 50, 0, 3, 1f, 4f, 1.5f, 5f, 18, 30, 50),
-		new UnitType(UnitNameEnum.TRUCK_1, VEH, TRU, BUL, 120, 35, 0, 0, 3, 1f, 2f, 0.5f, 3f, 6, 20, 40),
+		new UnitType(UnitNameEnum.TRUCK_1, VEH, TRU, BUL, 50, 35, 0, 0, 3, 1f, 2f, 0.5f, 3f, 6, 20, 40),
 		new UnitType(UnitNameEnum.TRUCK_2, VEH, TRU, BUL, 150, 35, 0, 0, 3, 1f, 2f, 0.5f, 3f, 7, 22, 40));
 
 	static Dictionary<UnitNameEnum, UnitType> Table(params UnitType[] all) {

@@ -93,6 +93,28 @@ public class UnitGroup : BaseUnit {
 		}
 	}
 
+	/// <summary>A shot at the group hits its living member nearest to the bullet.</summary>
+	public override int Hit(int damage, Gun gun, Bullet bullet, bool forceExplosion, float explX, float explY, float explRadius) {
+		Vector3 from = bullet != null ? bullet.transform.position : transform.position;
+		BaseUnit target = null;
+		float best = float.MaxValue;
+		foreach (BaseUnit m in members) {
+			float d = (m.transform.position - from).sqrMagnitude;
+			if (!m.dead && d < best) {
+				best = d;
+				target = m;
+			}
+		}
+		if (target != null) {
+			target.Hit(damage, gun, bullet, forceExplosion, explX, explY, explRadius);
+		}
+		int left = 0;
+		foreach (BaseUnit m in members) {
+			left += m.Life;
+		}
+		return left;
+	}
+
 	public override void Die(Gun gun, Bullet bullet, bool forceExplosion, float explX, float explY, float explRadius) {
 		if (dead) {
 			return;
