@@ -30,11 +30,16 @@ public static partial class Scenes
 		factory.silverMedalPrefab = MedalPrefab("SilverMedal", 15);
 		factory.bronzeMedalPrefab = MedalPrefab("BronzeMedal", 5);
 
-		WeaponPrefabs weapons = Add<WeaponPrefabs>("WeaponPrefabs");
-		weapons.prefabs = new[] { ReloadingPrefab(), BulletPrefab("bullet_vehicle", 30).gameObject };
 		Add<Pools>("Pools").items = new[] { Effect("ExplosionWithDebrisSmoke", 1.5f) };
-
 		Bullet bullet = BulletPrefab("Bullet", 0);
+		WeaponPrefabs weapons = Add<WeaponPrefabs>("WeaponPrefabs");
+		weapons.prefabs = new[] {
+			ReloadingPrefab(), BulletPrefab("bullet_vehicle", 30).gameObject,
+			HeavyGun<MortarGun>("mortar_gun", BulletPrefab<MortarGunBullet>("MortarBullet", 50)),
+			HeavyGun<TankGun>("tank_gun", bullet), HeavyGun<FlameGun>("flame_gun", bullet),
+			SpecialWeapon<BunkerWeapon>("grenade"), SpecialWeapon<BunkerWeaponMortar>("mortar_shell")
+		};
+
 		GameObject crosshairs = Obj("CrosshairSetter", new Vector3(0, 0, UnitSpawner.UNIT_Z));
 		CrosshairSetter setter = crosshairs.AddComponent<CrosshairSetter>();
 		SphereCollider probe = crosshairs.AddComponent<SphereCollider>();
@@ -70,7 +75,7 @@ public static partial class Scenes
 		bunker.specialWeapons = new ButtonToSwipe[3];
 		for (int i = 0; i < 3; i++)
 		{
-			ButtonToSwipe swipe = Tagged(Obj("SpecialWeapon" + "LCR"[i], new Vector3(-200 + 200 * i, -450, 0), bunker.transform), "Button", 80, 60).AddComponent<ButtonToSwipe>();
+			ButtonToSwipe swipe = Tagged(Obj("SpecialWeapon" + "LCR"[i], new Vector3(-200 + 200 * i, -450, UnitSpawner.UNIT_Z), bunker.transform), "Button", 80, 60).AddComponent<ButtonToSwipe>();
 			swipe.crosshair = CrosshairObject("SpecialCrosshair" + i);
 			bunker.specialWeapons[i] = swipe;
 		}
@@ -227,13 +232,15 @@ public static partial class Scenes
 	}
 
 	/// <summary>A bullet; with an area radius it explodes and hurts what the area holds.</summary>
-	static Bullet BulletPrefab(string name, float areaRadius)
+	static Bullet BulletPrefab(string name, float areaRadius) { return BulletPrefab<Bullet>(name, areaRadius); }
+
+	static T BulletPrefab<T>(string name, float areaRadius) where T : Bullet
 	{
 		GameObject go = Prefab(name);
 		go.AddComponent<MeshRenderer>();
 		PackedSprite s = go.AddComponent<PackedSprite>();
 		s.SetSize(6, 14);
-		Bullet b = go.AddComponent<Bullet>();
+		T b = go.AddComponent<T>();
 		b.sprite = s;
 		b.bulletHitPrefab = Effect("BulletHit", 0.3f);
 		if (areaRadius > 0)
@@ -242,8 +249,60 @@ public static partial class Scenes
 			b.hitArea.radius = areaRadius;
 			b.hitArea.isTrigger = true;
 			b.checkLimit = 0.05f;
+			b.speed = 6;
 		}
+		if (b is MortarGunBullet)
+			((MortarGunBullet)(Bullet)b).shadowPrefab = Sprite("Shadow", null, Vector3.zero, 30, 15).GetComponent<PackedSprite>();
 		return b;
+	}
+
+	/// <summary>An artillery-slot gun: the mortar's barrage, the tank gun's aimed shot, the flame gun's sweep.</summary>
+	static GameObject HeavyGun<T>(string name, Bullet bullet) where T : Gun
+	{
+		GameObject go = Sprite(name, null, Vector3.zero, 60, 60);
+		Engine.MarkPrefab(go);
+		T gun = go.AddComponent<T>();
+		gun.barrel = Sprite("Barrel", go.transform, new Vector3(0, 30, 0), 16, 50).GetComponent<PackedSprite>();
+		gun.flash = Obj("Flash", new Vector3(0, 60, 0), go.transform).transform;
+		gun.bulletPrefab = bullet;
+		TankGun tank = gun as TankGun;
+		if (tank != null)
+		{
+			tank.tgCollider = go.AddComponent<SphereCollider>();
+			tank.tgCollider.isTrigger = true;
+			tank.tgCollider.enabled = false;
+			tank.areaSprite = Sprite("Area", go.transform, Vector3.zero, 10, 10).GetComponent<PackedSprite>();
+		}
+		FlameGun flame = gun as FlameGun;
+		if (flame != null)
+		{
+			flame.flames = Effect("Flames", 1, false);
+			flame.flames.transform.SetParent(go.transform, false);
+			flame.flames.loop = true;
+			GameObject area = Obj("FlameCollider", new Vector3(0, 250, UnitSpawner.UNIT_Z), go.transform);
+			area.layer = FlameGunCollider.LAYER_FLAMEGUN;
+			area.transform.localScale = new Vector3(160, 420, 1);
+			BoxCollider box = area.AddComponent<BoxCollider>();
+			box.size = new Vector3(1, 1, 60);
+			box.isTrigger = true;
+			area.AddComponent<FlameGunCollider>().gun = flame;
+			flame.colliders = new Collider[] { box };
+			flame.collidersHolder = area.transform;
+		}
+		return go;
+	}
+
+	/// <summary>A special weapon that a ButtonToSwipe fires: its sprite, its "Overlay" and an exploding bullet.</summary>
+	static GameObject SpecialWeapon<T>(string name) where T : BunkerWeapon
+	{
+		GameObject go = Sprite(name, null, Vector3.zero, 70, 50);
+		Engine.MarkPrefab(go);
+		Sprite("Overlay", go.transform, Vector3.zero, 70, 50);
+		T weapon = go.AddComponent<T>();
+		weapon.bulletPrefab = BulletPrefab(name + "_bullet", 40);
+		weapon.fireSound = "rocket_fire";
+		weapon.hitSound = "grenade_hit";
+		return go;
 	}
 
 	static GameObject ReloadingPrefab()

@@ -44,11 +44,7 @@ public class BattleTests
 	[Fact]
 	public void ATapAimsAFreeGunOfTheRightKindWhichKillsTheUnit()
 	{
-		Harness.Start(Harness.NewPrefs());
-		PlayerInfo.PurchaseItem(ItemInfo.GetById("anti_vehicle_gun"), 0, SlotEnum.MACHINE_GUN_C, false);
-		PlayerInfo.EquipItem("anti_vehicle_gun", SlotEnum.MACHINE_GUN_C);
-		PlayerInfo.Save();
-		Harness.StartBattle(PlayerPrefs.FilePath);
+		Harness.StartBattle(Harness.NewPrefs(), 0, 0, "anti_vehicle_gun@MACHINE_GUN_C");
 		Harness.Wait(6);
 		BaseUnit soldier = GameManager.UnitSpawner.SpawnUnit(UnitNameEnum.SOLDIER_2, new Vector3(-100, 100, 0));
 		BaseUnit jeep = GameManager.UnitSpawner.SpawnUnit(UnitNameEnum.JEEP_1, new Vector3(150, 150, 0));

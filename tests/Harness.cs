@@ -33,10 +33,11 @@ public static class Harness
 		Engine.SceneMissing += ScenesAsked.Add;
 	}
 
-	/// <summary>The Game scene of a location and phase, its tutorials and unit popups already seen, with a fixed random seed.</summary>
-	public static void StartBattle(string prefs, int level = 0, int day = 0)
+	/// <summary>The Game scene of a location and phase with the items ("id@SLOT") equipped, its tutorials and unit popups already seen, with a fixed random seed.</summary>
+	public static void StartBattle(string prefs, int level = 0, int day = 0, params string[] equipped)
 	{
 		Start(prefs);
+		foreach (string e in equipped) Equip(e.Split('@')[0], (SlotEnum)Enum.Parse(typeof(SlotEnum), e.Split('@')[1]));
 		UnityEngine.Random.InitState(7);
 		foreach (string t in new[] { "targeting", "medal", "multitargeting", "grenade", "artillery" }) PlayerInfo.SetTutorialDone(t, true);
 		foreach (UnitNameEnum u in Enum.GetValues(typeof(UnitNameEnum))) PlayerInfo.SetPopupDone(u.ToString(), true);
@@ -45,6 +46,13 @@ public static class Harness
 		PlayerInfo.SetLevelDay(level, day);
 		Application.LoadLevel("Game");
 		Engine.RunFrames(1);
+	}
+
+	/// <summary>The item bought and equipped in the slot, as the shop does.</summary>
+	public static void Equip(string id, SlotEnum slot)
+	{
+		PlayerInfo.PurchaseItem(ItemInfo.GetById(id), 0, slot, false);
+		PlayerInfo.EquipItem(id, slot);
 	}
 
 	/// <summary>Plays as a player: every half second taps a medal, or else the living enemy nearest the bunker.</summary>

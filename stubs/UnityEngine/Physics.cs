@@ -29,6 +29,7 @@ namespace UnityEngine
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
+	// like Unity's, a ray that starts inside a collider does not hit it
 	public abstract class Collider : Component
 	{
 		[SerializeField] bool enabledFlag = true;
@@ -60,7 +61,7 @@ namespace UnityEngine
 		{
 			Vector3 oc = ray.origin - WorldCenter;
 			float r = WorldRadius, b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - r * r;
-			if (c <= 0) return 0;
+			if (c <= 0) return null;
 			float disc = b * b - c;
 			if (disc < 0 || b > 0) return null;
 			return -b - Mathf.Sqrt(disc);
@@ -99,7 +100,7 @@ namespace UnityEngine
 				far = Mathf.Min(far, Mathf.Max(t1, t2));
 				if (near > far) return null;
 			}
-			return near;
+			return near > 0 ? near : (float?)null;
 		}
 	}
 
