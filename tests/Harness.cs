@@ -46,6 +46,7 @@ public static class Harness
 		PlayerInfo.SetLevelDay(level, day);
 		Application.LoadLevel("Game");
 		Engine.RunFrames(1);
+		ScenesAsked.Clear();
 	}
 
 	/// <summary>The item bought and equipped in the slot, as the shop does.</summary>
