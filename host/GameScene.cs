@@ -210,9 +210,9 @@ public static partial class Scenes
 		return p;
 	}
 
-	static Crosshair CrosshairObject(string name)
+	static Crosshair CrosshairObject(string name, Transform parent = null)
 	{
-		GameObject go = Obj(name, new Vector3(0, 0, -5));
+		GameObject go = Obj(name, new Vector3(0, 0, -5), parent);
 		Crosshair c = go.AddComponent<Crosshair>();
 		c.outer = Sprite("Outer", go.transform, Vector3.zero, 60, 60).GetComponent<PackedSprite>();
 		c.inner = Sprite("Inner", go.transform, Vector3.zero, 30, 30).GetComponent<PackedSprite>();
@@ -265,6 +265,7 @@ public static partial class Scenes
 		gun.barrel = Sprite("Barrel", go.transform, new Vector3(0, 30, 0), 16, 50).GetComponent<PackedSprite>();
 		gun.flash = Obj("Flash", new Vector3(0, 60, 0), go.transform).transform;
 		gun.bulletPrefab = bullet;
+		gun.crosshair = CrosshairObject("Crosshair", go.transform);
 		TankGun tank = gun as TankGun;
 		if (tank != null)
 		{

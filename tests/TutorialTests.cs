@@ -1,0 +1,56 @@
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests
+{
+	static void StartPhaseWith(string prefs, string tutorial, int level, int day)
+	{
+		Harness.StartBattle(prefs, level, day);
+		PlayerInfo.SetTutorialDone(tutorial, false);
+	}
+
+	static void EndItWithATap(string title)
+	{
+		Assert.IsType<TutorialState>(StateManager.CurrentState);
+		Assert.True(Cameras.Tutorial.enabled);
+		Assert.Contains(title, Commands.Show());
+		Harness.Wait(5);
+		Commands.Tap(320, 480);
+		Harness.Wait(1);
+		Assert.Same(GameManager.GetInstance(), StateManager.CurrentState);
+		Assert.True(Cameras.Main.enabled);
+	}
+
+	[Theory]
+	[InlineData("targeting", 0, 0, "Targeting")]
+	[InlineData("multitargeting", 0, 1, "Multiple targeting")]
+	[InlineData("grenade", 0, 2, "Special weapons")]
+	[InlineData("artillery", 1, 3, "Artillery")]
+	public void ATutorialStartsOnItsPhasesSpawnsEndsWithATapAndIsNotShownAgain(string tutorial, int level, int day, string title)
+	{
+		string prefs = Harness.NewPrefs();
+		StartPhaseWith(prefs, tutorial, level, day);
+		Harness.Wait(12);
+		EndItWithATap(title);
+		Assert.True(PlayerInfo.IsTutorialDone(tutorial));
+		Harness.Wait(5);
+		Assert.Same(GameManager.GetInstance(), StateManager.CurrentState);
+
+		Harness.StartBattle(prefs, level, day);
+		Harness.Wait(12);
+		Assert.Same(GameManager.GetInstance(), StateManager.CurrentState);
+	}
+
+	[Fact]
+	public void TheMedalTutorialStartsOnTheFirstMedalDropped()
+	{
+		StartPhaseWith(Harness.NewPrefs(), "medal", 0, 0);
+		Harness.Wait(6);
+		Assert.Same(GameManager.GetInstance(), StateManager.CurrentState);
+		BaseUnit unit = GameManager.UnitSpawner.SpawnUnit(UnitNameEnum.SOLDIER_2, "gold", new Vector3(0, 200, 0));
+		unit.Hit(1000, null);
+		Harness.Wait(0.5f);
+		EndItWithATap("Collecting medals");
+		Assert.True(PlayerInfo.IsTutorialDone("medal"));
+	}
+}
