@@ -99,7 +99,7 @@ public static class Commands
 
 	static void Line(StringBuilder s, string kind, Vector2 p, string what)
 	{
-		if (OnScreen(p)) s.AppendLine("  " + kind + " " + At(p) + " " + what.Replace("\n", " / "));
+		if (OnScreen(p)) s.AppendLine("  " + kind + " " + At(p) + " " + what.Trim().Replace("\n", " / "));
 	}
 
 	/// <summary>The scene, the visible texts and the tappable buttons, with their screen positions.</summary>

@@ -25,6 +25,7 @@ public static partial class Scenes
 		Engine.RegisterScene("MainMenu", MainMenu);
 		Engine.RegisterScene("Game", Game);
 		Engine.RegisterScene("Ending", Ending);
+		Engine.RegisterScene("LevelSelect", LevelSelect);
 	}
 
 	// ---------- MainMenu: the persistent objects and the menu ----------
