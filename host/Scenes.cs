@@ -26,6 +26,7 @@ public static partial class Scenes
 		Engine.RegisterScene("Game", Game);
 		Engine.RegisterScene("Ending", Ending);
 		Engine.RegisterScene("LevelSelect", LevelSelect);
+		Engine.RegisterScene("Shop", Shop);
 	}
 
 	// ---------- MainMenu: the persistent objects and the menu ----------

@@ -18,12 +18,13 @@ public static class Harness
 
 	public static string NewPrefs() { return Path.Combine(Path.GetTempPath(), "d39-" + Guid.NewGuid().ToString("N") + ".prefs"); }
 
-	/// <summary>A (re)start of the game: everything from the last run is gone but the saved file.</summary>
+	/// <summary>A (re)start of the game: everything from the last run is gone but the saved file (and the statics a new process would have afresh).</summary>
 	public static void Start(string prefs)
 	{
 		Engine.Reset();
 		LevelInfo.Reset();
 		ItemInfo.Reset();
+		ShopList.rateApp = ShopList.openInapps = ShopList.itemLocked = false;
 		Log.Clear();
 		ScenesAsked.Clear();
 		Debug.Output = Log.Add;
@@ -78,5 +79,14 @@ public static class Harness
 	}
 
 	public static void Tap(string name) { Commands.Run("tap " + name); }
+
+	/// <summary>Taps the UI text that starts so, where it is on screen.</summary>
+	public static void TapText(string start)
+	{
+		UITextInstance t = UnityEngine.Object.FindObjectsOfType<UIToolkit>().SelectMany(k => k.Elements).OfType<UITextInstance>()
+			.First(e => e.visible && e.text.Trim().StartsWith(start));
+		Vector2 p = t.screenPosition + new Vector2(t.width / 2, t.height / 2);
+		Commands.Tap(p.x, UnityEngine.Screen.height - p.y);
+	}
 	public static void Wait(float seconds) { Engine.RunSeconds(seconds); }
 }

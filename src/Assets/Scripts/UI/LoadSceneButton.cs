@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A button that loads its scene; the shop's FightButton leaves the shop through ShopManager.ExitShop.
+/// A button that loads its scene (the previous one when none is named). In the shop, FightButton leaves through
+/// ShopManager.ExitShop and BackButton first closes an open item list.
 /// </summary>
 public class LoadSceneButton : Button {
 	public string scene;
@@ -11,9 +12,15 @@ public class LoadSceneButton : Button {
 		if (locked) {
 			return;
 		}
+		if (name == "BackButton" && ShopManager.ListVisible) {
+			ShopManager.HideList();
+			return;
+		}
 		locked = true;
 		if (name == "FightButton") {
 			ShopManager.ExitShop();
+		} else if (string.IsNullOrEmpty(scene)) {
+			LoadingManager.LoadPrevScene();
 		} else {
 			LoadingManager.LoadScene(scene);
 		}
