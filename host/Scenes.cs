@@ -27,6 +27,7 @@ public static partial class Scenes
 		Engine.RegisterScene("Ending", Ending);
 		Engine.RegisterScene("LevelSelect", LevelSelect);
 		Engine.RegisterScene("Shop", Shop);
+		Engine.RegisterScene("Survival", Survival);
 	}
 
 	// ---------- MainMenu: the persistent objects and the menu ----------

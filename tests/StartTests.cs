@@ -24,8 +24,10 @@ public class StartTests
 	{
 		Harness.Start(Harness.NewPrefs());
 		Harness.Tap("Survival");
+		Assert.Equal(new[] { "Survival" }, Harness.ScenesAsked);
+		Harness.Start(Harness.NewPrefs());
 		Harness.Tap("Store");
-		Assert.Equal(new[] { "Survival", "InApps" }, Harness.ScenesAsked);
+		Assert.Equal(new[] { "InApps" }, Harness.ScenesAsked);
 
 		Harness.Tap("Leaderboards");
 		Assert.DoesNotContain("[leaderboard] shown", Harness.Log);
