@@ -123,7 +123,7 @@ public static class Commands
 				Line(s, tag.ToLower(), ScreenOf(b.transform.position), b.name);
 			}
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIToolkit>().SelectMany(t => t.Elements).OfType<UIButton>().Where(b => b.visible && !b.disabled))
-			Line(s, "button", UIScreen(b, true), b.imageName);
+			Line(s, "button", UIScreen(b, true), b is UIInAppItem ? ((UIInAppItem)b).shopItem : b is UIShopItem ? ((UIShopItem)b).shopItem.id : b.imageName);
 		return s.ToString().TrimEnd();
 	}
 }

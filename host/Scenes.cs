@@ -28,6 +28,7 @@ public static partial class Scenes
 		Engine.RegisterScene("LevelSelect", LevelSelect);
 		Engine.RegisterScene("Shop", Shop);
 		Engine.RegisterScene("Survival", Survival);
+		Engine.RegisterScene("InApps", InApps);
 	}
 
 	// ---------- MainMenu: the persistent objects and the menu ----------

@@ -47,11 +47,12 @@ public class UIAnimation
 	readonly float duration;
 	readonly Func<float, float> ease;
 	readonly Action<float> apply;
+	readonly UIObject target;
 	float elapsed;
 
-	internal UIAnimation(float duration, Func<float, float> ease, Action<float> apply)
+	internal UIAnimation(UIObject target, float duration, Func<float, float> ease, Action<float> apply)
 	{
-		this.duration = duration; this.ease = ease ?? Easing.Linear.easeIn; this.apply = apply;
+		this.target = target; this.duration = duration; this.ease = ease ?? Easing.Linear.easeIn; this.apply = apply;
 		running.Add(this);
 	}
 
@@ -59,6 +60,8 @@ public class UIAnimation
 	{
 		foreach (UIAnimation a in running.ToList())
 		{
+			// an element whose toolkit went with its scene animates no more
+			if (!ReferenceEquals(a.target.manager, null) && !a.target.manager) { running.Remove(a); continue; }
 			a.elapsed += Time.deltaTime;
 			float t = a.duration <= 0 ? 1 : Mathf.Clamp01(a.elapsed / a.duration);
 			a.apply(a.ease(t));
@@ -112,12 +115,12 @@ public class UIObject
 	public UIAnimation alphaTo(float duration, float target, Func<float, float> ease)
 	{
 		float start = color.a;
-		return new UIAnimation(duration, ease, t => { Color c = color; c.a = start + (target - start) * t; color = c; });
+		return new UIAnimation(this, duration, ease, t => { Color c = color; c.a = start + (target - start) * t; color = c; });
 	}
 	public UIAnimation positionTo(float duration, Vector3 target, Func<float, float> ease)
 	{
 		Vector3 start = position;
-		return new UIAnimation(duration, ease, t => position = start + (target - start) * t);
+		return new UIAnimation(this, duration, ease, t => position = start + (target - start) * t);
 	}
 	public void setAlpha(float a) { Color c = color; c.a = a; color = c; }
 }

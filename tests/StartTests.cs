@@ -29,6 +29,7 @@ public class StartTests
 		Harness.Tap("Store");
 		Assert.Equal(new[] { "InApps" }, Harness.ScenesAsked);
 
+		Harness.Start(Harness.NewPrefs());
 		Harness.Tap("Leaderboards");
 		Assert.DoesNotContain("[leaderboard] shown", Harness.Log);
 		Assert.False(MainMenuButtonChecker.Locked);
