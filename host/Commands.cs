@@ -120,7 +120,7 @@ public static class Commands
 				AutoSpriteBase sprite = b.GetComponent<AutoSpriteBase>();
 				BaseUnit unit = b.GetComponent<BaseUnit>();
 				if ((sprite != null && sprite.IsHidden()) || (unit != null && unit.dead)) continue;
-				Line(s, tag.ToLower(), ScreenOf(b.transform.position), b.name);
+				Line(s, tag.ToLower(), ScreenOf(b.transform.position), unit != null ? unit.typeName + " life " + unit.Life : b.name);
 			}
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIToolkit>().SelectMany(t => t.Elements).OfType<UIButton>().Where(b => b.visible && !b.disabled))
 			Line(s, "button", UIScreen(b, true), b is UIInAppItem ? ((UIInAppItem)b).shopItem : b is UIShopItem ? ((UIShopItem)b).shopItem.id : b.imageName);

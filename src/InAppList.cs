@@ -151,22 +151,21 @@ public class InAppList : MonoBehaviour {
 		modalText.parentUIObject = modal;
 		modalText.positionFromCenter(-0.05f, 0f);
 
-		yesBtn = UIFadingButton.create(textManager, "green_off.png", "green_on.png", 0, 0, 8, 0.25f);
-		yesBtn.setSize(modal.width * 0.29f, modal.height * 0.29f);
-		yesBtn.parentUIObject = modal;
+		yesText = ModalButton(text, "green_off.png", "green_on.png", "OK", out yesBtn);
 		yesBtn.positionFromBottomLeft(0.08f, 0.07f);
-		yesBtn.onTouchUpInside += delegate(UIButton sender) { HideModal(); };
-		yesText = text.addTextInstance("OK", 0, 0, 0.55f * ScreenInfo.FontFactor, 5, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
-		yesText.parentUIObject = yesBtn;
-		yesText.positionCenter();
-
-		noBtn = UIFadingButton.create(textManager, "red_off.png", "red_on.png", 0, 0, 8, 0.25f);
-		noBtn.setSize(modal.width * 0.29f, modal.height * 0.29f);
-		noBtn.parentUIObject = modal;
+		noText = ModalButton(text, "red_off.png", "red_on.png", " ", out noBtn);
 		noBtn.positionFromBottomRight(0.08f, 0.07f);
-		noBtn.onTouchUpInside += delegate(UIButton sender) { HideModal(); };
-		noText = text.addTextInstance(" ", 0, 0, 0.55f * ScreenInfo.FontFactor, 5, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
-		noText.parentUIObject = noBtn;
-		noText.positionCenter();
+	}
+
+	/// <summary>A modal button with its label; either one closes the modal.</summary>
+	protected UITextInstance ModalButton(UIText text, string file, string highlightedFile, string caption, out UIFadingButton button) {
+		button = UIFadingButton.create(textManager, file, highlightedFile, 0, 0, 8, 0.25f);
+		button.setSize(modal.width * 0.29f, modal.height * 0.29f);
+		button.parentUIObject = modal;
+		button.onTouchUpInside += delegate(UIButton sender) { HideModal(); };
+		UITextInstance label = text.addTextInstance(caption, 0, 0, 0.55f * ScreenInfo.FontFactor, 5, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+		label.parentUIObject = button;
+		label.positionCenter();
+		return label;
 	}
 }

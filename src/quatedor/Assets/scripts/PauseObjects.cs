@@ -104,30 +104,28 @@ public class PauseObjects : MonoBehaviour {
 		modalText.parentUIObject = modal;
 		modalText.positionFromCenter(-0.05f, 0);
 
-		yesBtn = UIFadingButton.create(textToolkit, "green_off.png", "green_on.png", 0, 0, 8);
-		yesBtn.setSize(modal.width * 0.29f, modal.height * 0.29f);
-		yesBtn.parentUIObject = modal;
-		yesBtn.positionFromBottomLeft(0.08f, 0.07f);
-		yesBtn.onTouchUpInside += delegate(UIButton sender) {
-			if (modalSender != null) {
-				Clicked(modalSender, true);
-			}
-		};
-		yesText = text.addTextInstance("YES", 0, 0, 0.8f * ScreenInfo.FontFactor, 5, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
-		yesText.parentUIObject = yesBtn;
-		yesText.positionCenter();
+		yesText = ModalButton(text, "green_off.png", "green_on.png", true, out yesBtn);
+		noText = ModalButton(text, "red_off.png", "red_on.png", false, out noBtn);
+	}
 
-		noBtn = UIFadingButton.create(textToolkit, "red_off.png", "red_on.png", 0, 0, 8);
-		noBtn.setSize(modal.width * 0.29f, modal.height * 0.29f);
-		noBtn.parentUIObject = modal;
-		noBtn.positionFromBottomRight(0.08f, 0.07f);
-		noBtn.onTouchUpInside += delegate(UIButton sender) {
+	/// <summary>YES at the modal's bottom left or NO at its bottom right, with its label.</summary>
+	protected UITextInstance ModalButton(UIText text, string file, string highlightedFile, bool yes, out UIFadingButton button) {
+		button = UIFadingButton.create(textToolkit, file, highlightedFile, 0, 0, 8);
+		button.setSize(modal.width * 0.29f, modal.height * 0.29f);
+		button.parentUIObject = modal;
+		if (yes) {
+			button.positionFromBottomLeft(0.08f, 0.07f);
+		} else {
+			button.positionFromBottomRight(0.08f, 0.07f);
+		}
+		button.onTouchUpInside += delegate(UIButton sender) {
 			if (modalSender != null) {
-				Clicked(modalSender, false);
+				Clicked(modalSender, yes);
 			}
 		};
-		noText = text.addTextInstance("NO", 0, 0, 0.8f * ScreenInfo.FontFactor, 5, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
-		noText.parentUIObject = noBtn;
-		noText.positionCenter();
+		UITextInstance label = text.addTextInstance(yes ? "YES" : "NO", 0, 0, 0.8f * ScreenInfo.FontFactor, 5, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+		label.parentUIObject = button;
+		label.positionCenter();
+		return label;
 	}
 }
