@@ -61,10 +61,11 @@ public class StoreTests
 		Assert.Equal(5000, PlayerInfo.Score);
 	}
 
-	/// <summary>The shop before a phase of Stalingrad, the first location behind the gate.</summary>
-	static void StartGatedShop()
+	/// <summary>Fight in the shop before a phase of Stalingrad, the first location behind the gate.</summary>
+	static void StartGatedShop(bool missionsBought = false)
 	{
 		Harness.Start(Harness.NewPrefs());
+		if (missionsBought) SmartIAP.CompletePurchaseForTest("missions");
 		PlayerInfo.UnlockLevel(2);
 		PlayerInfo.CurrentLevel = 2;
 		Application.LoadLevel("Shop");
@@ -94,15 +95,7 @@ public class StoreTests
 		Assert.Contains("[ad] rewardedVideoZone played", Harness.Log);
 		Assert.Equal(new[] { "Game" }, Harness.ScenesAsked);
 
-		Harness.Start(Harness.NewPrefs());
-		SmartIAP.CompletePurchaseForTest("missions");
-		PlayerInfo.UnlockLevel(2);
-		PlayerInfo.CurrentLevel = 2;
-		Application.LoadLevel("Shop");
-		Harness.Wait(2);
-		Harness.ScenesAsked.Clear();
-		Harness.Tap("FightButton");
-		Harness.Wait(1);
+		StartGatedShop(true);
 		Assert.Equal(new[] { "Game" }, Harness.ScenesAsked);
 	}
 
