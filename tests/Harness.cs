@@ -28,6 +28,7 @@ public static class Harness
 		Log.Clear();
 		ScenesAsked.Clear();
 		Debug.Output = Log.Add;
+		Engine.ScriptError = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw;
 		PlayerPrefs.FilePath = prefs;
 		Scenes.Start();
 		Engine.SceneLoaded += ScenesAsked.Add;

@@ -85,6 +85,10 @@ public class ShopTests
 		Answer("YES");
 		Assert.Equal(100, PlayerInfo.Score);
 		Assert.Equal(new[] { "InApps" }, Harness.ScenesAsked);
+		Harness.Wait(2);
+		Harness.Tap("BackButton");
+		Harness.Wait(1);
+		Assert.Equal(new[] { "InApps", "Shop" }, Harness.ScenesAsked);
 	}
 
 	[Fact]

@@ -31,15 +31,15 @@ public class StartTests
 
 		Harness.Start(Harness.NewPrefs());
 		Harness.Tap("Leaderboards");
+		Harness.Wait(0.1f);
 		Assert.DoesNotContain("[leaderboard] shown", Harness.Log);
 		Assert.False(MainMenuButtonChecker.Locked);
 
 		Social.SignInForTest(true);
 		try
 		{
-			Harness.Start(Harness.NewPrefs());
-			Harness.Wait(0.1f);
 			Harness.Tap("Leaderboards");
+			Harness.Wait(0.1f);
 			Assert.Contains("[leaderboard] shown", Harness.Log);
 		}
 		finally { Social.SignInForTest(false); }

@@ -2,6 +2,7 @@
 // register scene builders, load the first scene, run frames, mark prefabs. Messages go out in Unity's order:
 // Awake (once the scene is built, or at once at run time), Start before the first Update, triggers,
 // Update, Invoke and coroutines, LateUpdate, then destruction and scene loads at the end of the frame.
+// An exception in a script is logged, as in Unity, and the frame goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,6 +21,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<float, Object>> doomed = new List<KeyValuePair<float, Object>>();
 		static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly List<Action> nextFrame = new List<Action>();
 		static int building;
 		static string pendingScene;
 
@@ -29,6 +31,8 @@ namespace UnityEngine
 		public static event Action<string> SceneLoaded;
 		/// <summary>Called once a scene is asked for that no builder holds.</summary>
 		public static event Action<string> SceneMissing;
+		/// <summary>What becomes of an exception in a script: logged, as Unity does, and the frame goes on. Tests rethrow it.</summary>
+		public static Action<Exception> ScriptError = e => Debug.LogError(e.GetType().Name + ": " + e.Message);
 
 		// ---------- host-facing ----------
 
@@ -36,7 +40,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invocations.Clear(); doomed.Clear(); builders.Clear();
+			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invocations.Clear(); doomed.Clear(); builders.Clear(); nextFrame.Clear();
 			SceneLoaded = null; SceneMissing = null; pendingScene = null; building = 0;
 			Time.Reset(); Input.Reset(); Application.loadedLevelName = "";
 		}
@@ -64,6 +68,9 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Time.Advance();
+			List<Action> due = nextFrame.ToList();
+			nextFrame.Clear();
+			due.ForEach(a => a());
 			Physics.SendTriggers();
 			foreach (MonoBehaviour b in Runnable()) if (!b.started) { b.started = true; Send(b, "Start"); }
 			foreach (MonoBehaviour b in Runnable()) if (b.started) Send(b, "Update");
@@ -100,6 +107,9 @@ namespace UnityEngine
 		}
 
 		internal static void LoadScene(string name) { pendingScene = name; }
+
+		/// <summary>Runs the action on the next frame, as an answer from outside the game comes.</summary>
+		internal static void NextFrame(Action a) { nextFrame.Add(a); }
 
 		// ---------- objects ----------
 
@@ -303,7 +313,7 @@ namespace UnityEngine
 			MethodInfo m = Find(b.GetType(), name, args.Length);
 			if (m == null) return null;
 			try { return m.Invoke(b, args); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); return null; }
+			catch (TargetInvocationException e) { ScriptError(e.InnerException); return null; }
 		}
 
 		static void Send(MonoBehaviour b, string name, params object[] args)
@@ -348,7 +358,10 @@ namespace UnityEngine
 			while (c.stack.Count > 0 && !c.done)
 			{
 				IEnumerator top = c.stack.Peek();
-				if (!top.MoveNext()) { c.stack.Pop(); continue; }
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e) { c.done = true; ScriptError(e); return; }
+				if (!more) { c.stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }
 				if (y is WaitForSeconds) c.waitUntil = Time.time + ((WaitForSeconds)y).seconds;

@@ -205,7 +205,7 @@ namespace UnityEngine
 		class LocalUser : ILocalUser
 		{
 			public bool authenticated { get { return signedIn; } }
-			public void Authenticate(Action<bool> callback) { callback(signedIn); }
+			public void Authenticate(Action<bool> callback) { Engine.NextFrame(() => callback(signedIn)); }
 		}
 		static bool signedIn;
 		public static ILocalUser localUser { get { return new LocalUser(); } }

@@ -12,7 +12,7 @@ public class LoadSceneButton : Button {
 		if (locked) {
 			return;
 		}
-		if (name == "BackButton" && ShopManager.ListVisible) {
+		if (name == "BackButton" && Application.loadedLevelName == "Shop" && ShopManager.ListVisible) {
 			ShopManager.HideList();
 			return;
 		}
