@@ -24,7 +24,9 @@ public static partial class Scenes
 		factory.animationsSM = Add<SpriteManager>("AnimationsSM");
 		factory.gameHudSM = Add<SpriteManager>("GameHudSM");
 		factory.unitPrefabs = UnitFactory.types.Keys.Select(UnitPrefab).ToArray();
-		factory.groupPrefab = Prefab("UnitGroup").AddComponent<UnitGroup>();
+		GameObject group = Tagged(Prefab("UnitGroup"), "Enemy", 120, 90);
+		group.collider.isTrigger = true;
+		factory.groupPrefab = group.AddComponent<UnitGroup>();
 		factory.groupPrefab.typeName = UnitNameEnum.UNIT_GROUP;
 		factory.goldMedalPrefab = MedalPrefab("GoldMedal", 30);
 		factory.silverMedalPrefab = MedalPrefab("SilverMedal", 15);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -22,15 +23,16 @@ public class TutorialTests
 	}
 
 	[Theory]
-	[InlineData("targeting", 0, 0, "Targeting")]
-	[InlineData("multitargeting", 0, 1, "Multiple targeting")]
-	[InlineData("grenade", 0, 2, "Special weapons")]
-	[InlineData("artillery", 1, 3, "Artillery")]
-	public void ATutorialStartsOnItsPhasesSpawnsEndsWithATapAndIsNotShownAgain(string tutorial, int level, int day, string title)
+	[InlineData("targeting", 0, 0, "Targeting", true)]
+	[InlineData("multitargeting", 0, 1, "Multiple targeting", false)]
+	[InlineData("grenade", 0, 2, "Special weapons", true)]
+	[InlineData("artillery", 1, 3, "Artillery", true)]
+	public void ATutorialStartsOnItsPhasesSpawnsEndsWithATapAndIsNotShownAgain(string tutorial, int level, int day, string title, bool demonstrationKills)
 	{
 		string prefs = Harness.NewPrefs();
 		StartPhaseWith(prefs, tutorial, level, day);
 		Harness.Wait(12);
+		Assert.Equal(demonstrationKills, Cameras.Tutorial.GetComponentsInChildren<BaseUnit>(true).Any(u => u.dead));
 		EndItWithATap(title);
 		Assert.True(PlayerInfo.IsTutorialDone(tutorial));
 		Harness.Wait(5);

@@ -79,6 +79,19 @@ public class WeaponTests
 	}
 
 	[Fact]
+	public void AGrenadeOnAGroupOfSoldiersKillsAMember()
+	{
+		StartWith("grenade@SPECIAL_WEAPON_L");
+		UnitGroup group = (UnitGroup)Spawn(UnitNameEnum.SOLDIER_1, 0, 100);
+		group.SetMoveVector(Vector3.zero);
+		int members = group.members.Count;
+		Vector2 from = Commands.ScreenOf(GameObject.Find("SpecialWeaponL").transform.position), to = Commands.ScreenOf(group.members[0].transform.position);
+		Commands.Drag(from.x, from.y, to.x, to.y);
+		Harness.Wait(1.5f);
+		Assert.Equal(members - 1, group.members.Count);
+	}
+
+	[Fact]
 	public void AMortarShellDraggedOntoTheFieldDropsItsShellsThere()
 	{
 		StartWith("mortar_shell@SPECIAL_WEAPON_C");

@@ -666,6 +666,7 @@ public class BaseUnit : MonoBehaviour {
 	public virtual void SetPosition(float x, float y) {
 		tmpVec3.x = x;
 		tmpVec3.y = y;
+		tmpVec3.z = transform.position.z;
 		transform.position = tmpVec3;
 	}
 

@@ -14,7 +14,7 @@ public class UnitFactory : MonoBehaviour {
 
 	// name, type, activity, fire, life, speed, damage, special damage, shots, damage freq, reload, prepare, move time, gold %, silver %, bronze %
 	public static Dictionary<UnitNameEnum, UnitType> types = Table(
-		new UnitType(UnitNameEnum.SOLDIER_1, INF, MOV, BUL, 10, 40, 4, 0, 3, 1f, 1.5f, 0.5f, 3f, 1, 5, 20),
+		new UnitType(UnitNameEnum.SOLDIER_1, INF, MOV, BUL, 10, 70, 4, 0, 3, 1f, 1.5f, 0.5f, 3f, 1, 5, 20),
 		new UnitType(UnitNameEnum.SOLDIER_2, INF, SHO, BUL, 15, 35, 5, 0, 3, 1f, 1.5f, 0.5f, 3f, 1, 6, 22),
 		new UnitType(UnitNameEnum.SOLDIER_3, INF, MAS, BUL, 15, 35, 5, 0, 4, 1f, 1.5f, 0.5f, 3f, 1, 6, 22),
 		new UnitType(UnitNameEnum.SOLDIER_4, INF, MOV, BUL, 20, 45, 6, 0, 4, 1f, 1.4f, 0.5f, 3f, 2, 7, 24),

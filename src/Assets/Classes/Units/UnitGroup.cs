@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// A group of units that moves and fights together. The group has no sprite and no collider of its own:
-/// its members have them, and the group activity drives them.
+/// A group of units that moves and fights together. The group has no sprite of its own; its trigger collider
+/// covers its members, and what hits the group passes to a member (Hit). The group activity drives them.
 /// </summary>
 public class UnitGroup : BaseUnit {
 	public List<BaseUnit> members = new List<BaseUnit>();

@@ -24,13 +24,15 @@ public class ButtonToSwipe : Button {
 		if (overlay != null) {
 			overlay.TruncateTop(Mathf.Clamp01(weapon.NextShotProgress));
 		}
-		if (!dragging || StateManager.CurrentState.Type() != StateManager.GAME) {
+		bool tutorial = StateManager.CurrentState.Type() == StateManager.TUTORIAL;
+		if (!dragging || !tutorial && StateManager.CurrentState.Type() != StateManager.GAME) {
 			return;
 		}
-		Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		// a tutorial drags with its finger
+		Vector3 pos = tutorial ? TutorialObjects.Finger.transform.position : Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		pos.z = crosshair.transform.position.z;
 		crosshair.transform.position = pos;
-		if (Input.GetMouseButtonUp(0)) {
+		if (!tutorial && Input.GetMouseButtonUp(0)) {
 			Unclicked();
 		}
 	}
