@@ -102,6 +102,13 @@ public static class Commands
 		if (OnScreen(p)) s.AppendLine("  " + kind + " " + At(p) + " " + what.Trim().Replace("\n", " / "));
 	}
 
+	/// <summary>A shop slot's icon and its NEW badge, where shown.</summary>
+	static string SlotMarks(SlotButton slot)
+	{
+		if (slot == null || slot.icon.GetCurAnim() == null) return "";
+		return (slot.icon.IsHidden() ? "" : " icon " + slot.icon.GetCurAnim().name) + (slot.newBadge.IsHidden() ? "" : " NEW");
+	}
+
 	/// <summary>The scene, the visible texts and the tappable buttons, with their screen positions.</summary>
 	public static string Show()
 	{
@@ -120,8 +127,11 @@ public static class Commands
 				AutoSpriteBase sprite = b.GetComponent<AutoSpriteBase>();
 				BaseUnit unit = b.GetComponent<BaseUnit>();
 				if ((sprite != null && sprite.IsHidden()) || (unit != null && unit.dead)) continue;
-				Line(s, tag.ToLower(), ScreenOf(b.transform.position), unit != null ? unit.typeName + " life " + unit.Life : b.name);
+				Line(s, tag.ToLower(), ScreenOf(b.transform.position), unit != null ? unit.typeName + " life " + unit.Life : b.name + SlotMarks(b.GetComponent<SlotButton>()));
 			}
+		if (Application.loadedLevelName == "LevelSelect")
+			foreach (var row in UnityEngine.Object.FindObjectsOfType<PackedSprite>().Where(p => p.name.StartsWith("Star") && !p.IsHidden() && p.color.a > 0 && p.GetCurAnim()?.name != "off").GroupBy(p => p.transform.parent))
+				Line(s, "stars", ScreenOf(row.First().transform.position), row.Count().ToString());
 		foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIToolkit>().SelectMany(t => t.Elements).OfType<UIButton>().Where(b => b.visible && !b.disabled))
 			Line(s, "button", UIScreen(b, true), b is UIInAppItem ? ((UIInAppItem)b).shopItem : b is UIShopItem ? ((UIShopItem)b).shopItem.id : b.imageName);
 		return s.ToString().TrimEnd();

@@ -49,7 +49,9 @@ public static partial class Scenes
 		Add<SocialManager>("SocialManager");
 		Add<SmartIAPScript>("SmartIAP");
 		Add<SmartIAPListener>("SmartIAPListener");
-		Add<LoadingManager>("LoadingManager");
+		LoadingManager loading = Add<LoadingManager>("LoadingManager");
+		loading.overlay = Obj("Overlay", new Vector3(0, 0, -100), loading.transform);
+		loading.overlay.AddComponent<MeshRenderer>();
 		Add<GameMusic>("GameMusic").gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "music", length = 120 };
 		Add<Fading>("Fading").gameObject.AddComponent<MeshRenderer>();
 

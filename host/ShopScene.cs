@@ -26,17 +26,18 @@ public static partial class Scenes
 		m.tipText = Text("TipText", null, new Vector3(0, -40, 0), "");
 		m.intelCaption = Text("IntelCaption", null, new Vector3(0, -120, 0), "");
 		m.intelText = Text("IntelText", null, new Vector3(0, -160, 0), "");
-		m.extraMedalsText = Text("ExtraMedalsText", null, new Vector3(200, 360, 0), "");
+		m.extraMedalsText = Text("ExtraMedalsText", null, new Vector3(40, 440, 0), "");
 
 		string[] itemIds = ItemInfo.items.Select(i => i.id).Distinct().ToArray();
 		UVAnimation[] icons = new[] { "locked", "none" }.Concat(itemIds).Select(id => Anim(id, 1)).ToArray();
 		SlotEnum[] slots = { SlotEnum.MACHINE_GUN_L, SlotEnum.MACHINE_GUN_C, SlotEnum.MACHINE_GUN_R, SlotEnum.ARTILLERY_L, SlotEnum.ARTILLERY_R,
 			SlotEnum.SPECIAL_WEAPON_L, SlotEnum.SPECIAL_WEAPON_C, SlotEnum.SPECIAL_WEAPON_R, SlotEnum.BUNKER_MOD };
-		m.slots = slots.Select((s, i) => SlotButton("Slot_" + s, s, SlotInfo.Get(s).type, new Vector3(-200 + 200 * (i % 3), 300 - 130 * (i / 3), 0), icons)).ToArray();
+		// the slots in a row above the item list, Facebook and Twitter between back and fight: no list row lies under them
+		m.slots = slots.Select((s, i) => SlotButton("Slot_" + s, s, SlotInfo.Get(s).type, new Vector3(-280 + 70 * i, 350, 0), icons)).ToArray();
 		m.inappsButton = SlotButton("InAppsButton", SlotEnum.INAPPS, SlotTypeEnum.NONE, new Vector3(-200, 440, 0), Anim("en", 1));
-		m.facebookButton = SlotButton("FacebookButton", SlotEnum.INAPPS, SlotTypeEnum.NONE, new Vector3(-240, -300, 0));
-		m.twitterButton = SlotButton("TwitterButton", SlotEnum.INAPPS, SlotTypeEnum.NONE, new Vector3(-140, -300, 0));
-		m.extraMedalsButton = SlotButton("ExtraMedalsButton", SlotEnum.INAPPS, SlotTypeEnum.NONE, new Vector3(200, 360, 0));
+		m.facebookButton = SlotButton("FacebookButton", SlotEnum.INAPPS, SlotTypeEnum.NONE, new Vector3(-60, -420, 0));
+		m.twitterButton = SlotButton("TwitterButton", SlotEnum.INAPPS, SlotTypeEnum.NONE, new Vector3(60, -420, 0));
+		m.extraMedalsButton = SlotButton("ExtraMedalsButton", SlotEnum.INAPPS, SlotTypeEnum.NONE, new Vector3(40, 440, 0));
 
 		GameObject back = Button("BackButton", null, new Vector3(-220, -420, 0), 160, 80, Anim("Menu", 1), Anim("Back", 1)).gameObject;
 		back.AddComponent<LoadSceneButton>().scene = "MainMenu";
@@ -60,12 +61,13 @@ public static partial class Scenes
 	/// <summary>A shop button tagged "Button", with its item icon, NEW badge and highlight.</summary>
 	static SlotButton SlotButton(string name, SlotEnum slot, SlotTypeEnum type, Vector3 pos, params UVAnimation[] icons)
 	{
-		SlotButton b = Button(name, null, pos, 120, 110, Anim("en", 1)).gameObject.AddComponent<SlotButton>();
+		SlotButton b = Button(name, null, pos, 70, 70, Anim("en", 1)).gameObject.AddComponent<SlotButton>();
 		b.slotId = slot;
 		b.slotType = type;
-		b.icon = Sprite("Icon", b.transform, Vector3.zero, 80, 80, icons).GetComponent<PackedSprite>();
-		b.newBadge = Sprite("New", b.transform, new Vector3(40, 40, -1), 40, 20).GetComponent<PackedSprite>();
-		b.highlight = Sprite("Highlight", b.transform, new Vector3(0, 0, 1), 120, 110).GetComponent<PackedSprite>();
+		b.icon = Sprite("Icon", b.transform, Vector3.zero, 50, 50, icons).GetComponent<PackedSprite>();
+		b.newBadge = Sprite("New", b.transform, new Vector3(25, 25, -1), 30, 16).GetComponent<PackedSprite>();
+		b.newBadge.Hide(true);
+		b.highlight = Sprite("Highlight", b.transform, new Vector3(0, 0, 1), 70, 70).GetComponent<PackedSprite>();
 		b.highlight.Hide(true);
 		return b;
 	}

@@ -22,20 +22,13 @@ public class LevelSelectTests
 
 	static string Screen { get { return Commands.Show(); } }
 
-	static int StarsOn()
-	{
-		int n = 0;
-		foreach (PackedSprite s in Object.FindObjectOfType<LevelSelectManager>().stars) if (s.GetCurAnim().name == "on") n++;
-		return n;
-	}
-
 	[Fact]
 	public void LocationsAreBrowsedWithTheirPhaseStarsAndLock()
 	{
 		StartLevelSelect();
 		Assert.Contains("Normandy", Screen);
 		Assert.Contains("text (520, 440) -", Screen);
-		Assert.Equal(1, StarsOn());
+		Assert.Contains("stars (260, 440) 1", Screen);
 
 		Harness.Tap("ButtonNext");
 		Harness.Wait(2);

@@ -114,10 +114,20 @@ public class ShopTests
 		Assert.True(PlayerInfo.IsSlotUnlocked(SlotEnum.MACHINE_GUN_C));
 		Assert.True(PlayerInfo.IsItemUnlocked("anti_vehicle_gun", SlotEnum.MACHINE_GUN_L));
 		Assert.False(PlayerInfo.IsItemUnlocked("universal_gun", SlotEnum.MACHINE_GUN_L));
-		SlotButton c = GameObject.Find("Slot_MACHINE_GUN_C").GetComponent<SlotButton>();
-		Assert.False(c.newBadge.IsHidden());
+		Assert.Contains("Slot_ARTILLERY_L icon locked\n", Commands.Show());
+		Assert.Contains("Slot_MACHINE_GUN_C icon none NEW", Commands.Show());
 		OpenSlot(SlotEnum.MACHINE_GUN_C);
-		Assert.True(c.newBadge.IsHidden());
+		Assert.Contains("Slot_MACHINE_GUN_C icon none\n", Commands.Show());
+	}
+
+	[Fact]
+	public void ASlotTappedWhileAListIsOpenSwitchesTheListAndBuysNothing()
+	{
+		StartShop(1000);
+		OpenSlot(SlotEnum.MACHINE_GUN_L);
+		OpenSlot(SlotEnum.MACHINE_GUN_C);
+		Assert.Contains("Centre machine gun", Commands.Show());
+		Assert.DoesNotContain("Do you really want", Commands.Show());
 	}
 
 	[Fact]
