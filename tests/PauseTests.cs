@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -138,5 +139,18 @@ public class PauseTests
 		Harness.StartBattle(prefs, 0, 1);
 		Harness.Wait(18);
 		Assert.Same(GameManager.GetInstance(), StateManager.CurrentState);
+	}
+
+	[Fact]
+	public void NoCampaignWaveSpawnsAUnitBeforeTheWaveThatIntroducesIt()
+	{
+		Harness.Start(Harness.NewPrefs());
+		var waves = Enumerable.Range(0, LevelInfo.LevelCount - 3).SelectMany(l => LevelInfo.Get(l).days).SelectMany(d => d.waves).ToList();
+		var introduced = new HashSet<UnitNameEnum>();
+		foreach (Wave wave in waves)
+		{
+			if (wave.hasTutorial) introduced.Add(wave.tutorialUnit);
+			Assert.All(wave.enemies.Where(e => waves.Any(w => w.hasTutorial && w.tutorialUnit == e)), e => Assert.Contains(e, introduced));
+		}
 	}
 }

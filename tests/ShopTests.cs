@@ -121,6 +121,18 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void ThePhasesTipWaitsForATry()
+	{
+		StartShop(0);
+		Assert.DoesNotContain(") TIP", Commands.Show());
+		Harness.Tap("FightButton");
+		Harness.Wait(1);
+		Application.LoadLevel("Shop");
+		Harness.Wait(2);
+		Assert.Contains(") TIP", Commands.Show());
+	}
+
+	[Fact]
 	public void ASlotTappedWhileAListIsOpenSwitchesTheListAndBuysNothing()
 	{
 		StartShop(1000);
