@@ -76,7 +76,7 @@ public static class Commands
 
 	public static Vector2 ScreenOf(Vector3 world)
 	{
-		Camera cam = Camera.main;
+		Camera cam = Camera.main ?? Camera.allCameras.FirstOrDefault(); // in a tutorial its own camera shows the field
 		return cam == null ? Vector2.zero : (Vector2)cam.WorldToScreenPoint(world);
 	}
 

@@ -135,8 +135,6 @@ public static partial class Scenes
 		pause.newRecord = Text("NewRecordText", null, new Vector3(0, 200, 0), "NEW HIGH SCORE!");
 		pause.newRecord.renderer.enabled = false;
 		pause.soundButton = Tagged(Sprite("SoundButton", null, new Vector3(1000, -150, 0), 60, 60, Anim("on", 1), Anim("off", 1)), "Button", 60, 60).GetComponent<PackedSprite>();
-		Obj("NextLevel", new Vector3(1000, -250, 0)).tag = "Button";
-		Obj("NextDay", new Vector3(1000, -320, 0)).tag = "Button";
 
 		TutorialObjects tut = Add<TutorialObjects>("TutorialObjects");
 		tut.unitsSM = Add<SpriteManager>("TutorialUnitsSM");

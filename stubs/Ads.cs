@@ -18,5 +18,5 @@ public static class AdNetwork
 	}
 
 	// ---------- test-facing ----------
-	public static void ProvideForTest(string zone) { ready.Add(zone); }
+	public static void ProvideForTest(string zone, bool value = true) { if (value) ready.Add(zone); else ready.Remove(zone); }
 }

@@ -9,16 +9,15 @@ using UnityEngine;
 
 public enum EaseType
 {
-	Linear, SineIn, SineOut, SineInOut, QuadIn, QuadOut, QuadInOut, CubicIn, CubicOut, CubicInOut,
-	QuartIn, QuartOut, QuartInOut, ExpoIn, ExpoOut, ExpoInOut, CircIn, CircOut, CircInOut,
-	BackIn, BackOut, BackInOut, BounceIn, BounceOut, BounceInOut,
+	Linear, SineOut, CubicIn, CubicOut, CubicInOut, ExpoIn, CircIn, CircOut, CircInOut,
+	BackIn, BackOut, BounceIn, BounceOut,
 	// the older names that GameManager uses
 	EaseOutBack, EaseInOutCubic, EaseOutCirc, EaseOutExpo
 }
 
 public enum LoopType { None, RestartFromBeginning, PingPong }
-public enum LookAtType { None, NextPathNode, TargetTransform }
-public enum MaterialColorType { Color, _TintColor, _SpecColor, _Emission, _ReflectColor }
+public enum LookAtType { None }
+public enum MaterialColorType { Color, _TintColor }
 
 public static class GoTweenUtils
 {
@@ -27,25 +26,15 @@ public static class GoTweenUtils
 	{
 		switch (type)
 		{
-			case EaseType.SineIn: return (t, b, c, d) => -c * Mathf.Cos(t / d * Mathf.PI / 2) + c + b;
 			case EaseType.SineOut: return (t, b, c, d) => c * Mathf.Sin(t / d * Mathf.PI / 2) + b;
-			case EaseType.SineInOut: return (t, b, c, d) => -c / 2 * (Mathf.Cos(Mathf.PI * t / d) - 1) + b;
-			case EaseType.QuadIn: return (t, b, c, d) => c * (t /= d) * t + b;
-			case EaseType.QuadOut: return (t, b, c, d) => -c * (t /= d) * (t - 2) + b;
-			case EaseType.QuadInOut: return InOut(easeFunctionForType(EaseType.QuadIn), easeFunctionForType(EaseType.QuadOut));
 			case EaseType.CubicIn: return (t, b, c, d) => c * (t /= d) * t * t + b;
 			case EaseType.CubicOut: return (t, b, c, d) => c * ((t = t / d - 1) * t * t + 1) + b;
 			case EaseType.CubicInOut:
 			case EaseType.EaseInOutCubic:
 				return InOut(easeFunctionForType(EaseType.CubicIn), easeFunctionForType(EaseType.CubicOut));
-			case EaseType.QuartIn: return (t, b, c, d) => c * (t /= d) * t * t * t + b;
-			case EaseType.QuartOut: return (t, b, c, d) => -c * ((t = t / d - 1) * t * t * t - 1) + b;
-			case EaseType.QuartInOut: return InOut(easeFunctionForType(EaseType.QuartIn), easeFunctionForType(EaseType.QuartOut));
 			case EaseType.ExpoIn: return (t, b, c, d) => t == 0 ? b : c * Mathf.Pow(2, 10 * (t / d - 1)) + b;
-			case EaseType.ExpoOut:
 			case EaseType.EaseOutExpo:
 				return (t, b, c, d) => t == d ? b + c : c * (-Mathf.Pow(2, -10 * t / d) + 1) + b;
-			case EaseType.ExpoInOut: return InOut(easeFunctionForType(EaseType.ExpoIn), easeFunctionForType(EaseType.ExpoOut));
 			case EaseType.CircIn: return (t, b, c, d) => -c * (Mathf.Sqrt(1 - (t /= d) * t) - 1) + b;
 			case EaseType.CircOut:
 			case EaseType.EaseOutCirc:
@@ -55,10 +44,8 @@ public static class GoTweenUtils
 			case EaseType.BackOut:
 			case EaseType.EaseOutBack:
 				return (t, b, c, d) => c * ((t = t / d - 1) * t * (2.70158f * t + 1.70158f) + 1) + b;
-			case EaseType.BackInOut: return InOut(easeFunctionForType(EaseType.BackIn), easeFunctionForType(EaseType.BackOut));
 			case EaseType.BounceOut: return BounceOut;
 			case EaseType.BounceIn: return (t, b, c, d) => c - BounceOut(d - t, 0, c, d) + b;
-			case EaseType.BounceInOut: return InOut(easeFunctionForType(EaseType.BounceIn), BounceOut);
 			default: return (t, b, c, d) => c * t / d + b;
 		}
 	}
@@ -79,7 +66,6 @@ public static class GoTweenUtils
 
 	public static Color unclampedColorLerp(Color start, Color diff, float t) { return start + diff * t; }
 	public static Vector2 unclampedVector2Lerp(Vector2 start, Vector2 diff, float t) { return start + diff * t; }
-	public static Vector3 unclampedVector3Lerp(Vector3 start, Vector3 diff, float t) { return start + diff * t; }
 
 	// the transform behind a tween target: a Transform, a component or a game object
 	internal static Transform TransformOf(object target)
@@ -101,7 +87,6 @@ public abstract class AbstractTweenProperty
 	public AbstractTweenProperty() : this(false) { }
 	public AbstractTweenProperty(bool isRelative) { _isRelative = isRelative; }
 
-	public bool isInitialized { get { return _isInitialized; } }
 	public virtual bool validateTarget(object target) { return true; }
 	public virtual void init(Tween owner)
 	{
@@ -291,15 +276,14 @@ public abstract class AbstractTween
 	public int iterations = 1;
 	public LoopType loopType = LoopType.RestartFromBeginning;
 	public bool isDone { get; protected set; }
-	internal bool killed, paused;
+	internal bool killed;
 	protected Action<AbstractTween> _onComplete;
 
 	public void setOnCompleteHandler(Action<AbstractTween> handler) { _onComplete = handler; }
 	public AbstractTween setIterations(int n) { iterations = n; return this; }
 	public AbstractTween setLoopType(LoopType type) { loopType = type; return this; }
 
-	public void play() { paused = false; Go.addTween(this); }
-	public void pause() { paused = true; }
+	public void play() { Go.addTween(this); }
 	public void destroy() { killed = true; }
 	// jumps to the end, firing the completion
 	public void complete()
@@ -318,7 +302,6 @@ public abstract class AbstractTween
 	internal bool Advance(float dt)
 	{
 		if (isDone || killed) return true;
-		if (paused) return false;
 		totalElapsedTime += dt;
 		if (iterations > 0 && totalElapsedTime >= delay + duration * iterations) { SetTime(float.MaxValue); Finish(); return true; }
 		SetTime(totalElapsedTime);

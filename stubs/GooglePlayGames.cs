@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plug-in (sign-in and leaderboards). Activate only notes that it was asked;
+// Stand-in for the Google Play Games plug-in (sign-in and leaderboards). Activate does nothing here;
 // sign-in and scores go through UnityEngine.Social, where nobody is signed in unless a test's own call signs in.
 using UnityEngine;
 
@@ -7,7 +7,6 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform
 	{
 		public static bool DebugLogEnabled;
-		public static bool Activated { get; private set; }
-		public static void Activate() { Activated = true; }
+		public static void Activate() { }
 	}
 }

@@ -4,12 +4,11 @@
 using System;
 using UnityEngine;
 
-public enum SmartIAPStoreSelection { GooglePlay, Amazon, Samsung }
+public enum SmartIAPStoreSelection { GooglePlay }
 
 public class SmartIAPItem
 {
-	public string sku, title, description, currency;
-	public float price;
+	public string title, description, currency;
 }
 
 public class SmartIAPReceipt

@@ -19,20 +19,16 @@ namespace Soomla.Profile
 	public static class ProfileEvents
 	{
 		public static event Action<Provider, string> OnSocialActionFinished;
-		public static event Action<Provider, string> OnSocialActionFailed;
 		internal static void Finished(Provider p, string payload) { if (OnSocialActionFinished != null) OnSocialActionFinished(p, payload); }
-		internal static void Failed(Provider p, string message) { if (OnSocialActionFailed != null) OnSocialActionFailed(p, message); }
 	}
 
 	public static class SoomlaProfile
 	{
 		static readonly HashSet<Provider> loggedIn = new HashSet<Provider>();
 
-		public static bool IsLoggedIn(Provider provider) { return loggedIn.Contains(provider); }
-
 		public static void UpdateStatus(Provider provider, string status, string payload = "")
 		{
-			if (!IsLoggedIn(provider)) { Debug.Log("[" + provider + "] not logged in: nothing posted"); ProfileEvents.Failed(provider, "not logged in"); return; }
+			if (!loggedIn.Contains(provider)) { Debug.Log("[" + provider + "] not logged in: nothing posted"); return; }
 			Debug.Log("[" + provider + "] posted: " + status);
 			ProfileEvents.Finished(provider, payload);
 		}

@@ -67,7 +67,6 @@ public abstract class AutoSpriteBase : SpriteBase
 
 	public UVAnimation GetCurAnim() { return current; }
 	public UVAnimation GetAnim(string name) { return animations.FirstOrDefault(a => a.name == name); }
-	public int GetCurFrame() { return frame; }
 
 	public void PlayAnim(UVAnimation anim, int startFrame = 0)
 	{
@@ -86,7 +85,6 @@ public abstract class AutoSpriteBase : SpriteBase
 	public void PauseAnim() { paused = true; }
 	public void UnpauseAnim() { paused = false; }
 	public void StopAnim() { playing = false; frame = 0; }
-	public bool IsAnimating() { return playing && !paused; }
 
 	protected virtual void Update()
 	{

@@ -35,7 +35,6 @@ public static class Easing
 	{
 		public static float easeIn(float t) { return t == 0 ? 0 : Mathf.Pow(2, 10 * (t - 1)); }
 		public static float easeOut(float t) { return t == 1 ? 1 : 1 - Mathf.Pow(2, -10 * t); }
-		public static float easeInOut(float t) { return t < 0.5f ? easeIn(t * 2) / 2 : 0.5f + easeOut(t * 2 - 1) / 2; }
 	}
 }
 

@@ -16,7 +16,12 @@ public static class Harness
 	public static readonly List<string> Log = new List<string>();
 	public static readonly List<string> ScenesAsked = new List<string>();
 
-	public static string NewPrefs() { return Path.Combine(Path.GetTempPath(), "d39-" + Guid.NewGuid().ToString("N") + ".prefs"); }
+	/// <summary>The tests' PlayerPrefs files, all in one folder that goes when the test run ends.</summary>
+	static readonly string prefsFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "d39-" + Guid.NewGuid().ToString("N"))).FullName;
+
+	static Harness() { AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(prefsFolder, true); }
+
+	public static string NewPrefs() { return Path.Combine(prefsFolder, Guid.NewGuid().ToString("N") + ".prefs"); }
 
 	/// <summary>A (re)start of the game: everything from the last run is gone but the saved file (and the statics a new process would have afresh).</summary>
 	public static void Start(string prefs)

@@ -61,10 +61,10 @@ public class StoreTests
 		Assert.Equal(5000, PlayerInfo.Score);
 	}
 
-	/// <summary>Fight in the shop before a phase of Stalingrad, the first location behind the gate.</summary>
+	/// <summary>From the store, where missions may be bought, to Fight in the shop before a phase of Stalingrad, the first location behind the gate.</summary>
 	static void StartGatedShop(bool missionsBought = false)
 	{
-		Harness.Start(Harness.NewPrefs());
+		StartStore();
 		if (missionsBought) SmartIAP.CompletePurchaseForTest("missions");
 		PlayerInfo.UnlockLevel(2);
 		PlayerInfo.CurrentLevel = 2;
@@ -88,12 +88,16 @@ public class StoreTests
 		Assert.Equal(new[] { "InApps" }, Harness.ScenesAsked);
 
 		AdNetwork.ProvideForTest("rewardedVideoZone");
-		StartGatedShop();
-		Assert.DoesNotContain("No ADs available", Commands.Show());
-		Harness.TapText("ADVERT");
-		Harness.Wait(1);
-		Assert.Contains("[ad] rewardedVideoZone played", Harness.Log);
-		Assert.Equal(new[] { "Game" }, Harness.ScenesAsked);
+		try
+		{
+			StartGatedShop();
+			Assert.DoesNotContain("No ADs available", Commands.Show());
+			Harness.TapText("ADVERT");
+			Harness.Wait(1);
+			Assert.Contains("[ad] rewardedVideoZone played", Harness.Log);
+			Assert.Equal(new[] { "Game" }, Harness.ScenesAsked);
+		}
+		finally { AdNetwork.ProvideForTest("rewardedVideoZone", false); }
 
 		StartGatedShop(true);
 		Assert.Equal(new[] { "Game" }, Harness.ScenesAsked);
@@ -103,14 +107,18 @@ public class StoreTests
 	public void AnAdvertGivesFreeMedals()
 	{
 		AdNetwork.ProvideForTest("rewardedVideoZone");
-		Harness.Start(Harness.NewPrefs());
-		PlayerInfo.UnlockLevel(1);
-		PlayerInfo.CurrentLevel = 1;
-		Application.LoadLevel("Shop");
-		Harness.Wait(2);
-		Harness.Tap("ExtraMedalsButton");
-		Assert.Equal(100, PlayerInfo.Score);
-		Assert.Null(GameObject.Find("ExtraMedalsButton"));
+		try
+		{
+			Harness.Start(Harness.NewPrefs());
+			PlayerInfo.UnlockLevel(1);
+			PlayerInfo.CurrentLevel = 1;
+			Application.LoadLevel("Shop");
+			Harness.Wait(2);
+			Harness.Tap("ExtraMedalsButton");
+			Assert.Equal(100, PlayerInfo.Score);
+			Assert.Null(GameObject.Find("ExtraMedalsButton"));
+		}
+		finally { AdNetwork.ProvideForTest("rewardedVideoZone", false); }
 	}
 
 	[Fact]

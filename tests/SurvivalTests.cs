@@ -3,18 +3,25 @@ using Xunit;
 
 public class SurvivalTests
 {
-	/// <summary>From the menu to the first survival map's battle, survival bought by the test's own call.</summary>
+	/// <summary>From the menu to the first survival map's battle: the gate stops it unpaid, and survival is bought in the store by the test's own call.</summary>
 	static void StartSurvivalBattle(bool signedIn)
 	{
 		Social.SignInForTest(signedIn);
 		Harness.Start(Harness.NewPrefs());
-		UnityEngine.Random.InitState(11);
-		PlayerInfo.SurvivalPurchased = true;
 		Harness.Tap("Survival");
 		Harness.Wait(2);
 		Assert.Contains("Infantry survival", Commands.Show());
 		Harness.Tap("ButtonFight");
 		Harness.Wait(3);
+		Harness.Tap("FightButton");
+		Harness.Wait(1);
+		Assert.Contains("Our army needs funding.", Commands.Show());
+		Harness.TapText("SHOP");
+		Harness.Wait(2);
+		SmartIAP.CompletePurchaseForTest("survival");
+		Commands.Key(KeyCode.Escape);
+		Harness.Wait(3);
+		UnityEngine.Random.InitState(11);
 		Harness.Tap("FightButton");
 		Harness.Wait(2);
 		Assert.Equal("Game", Application.loadedLevelName);

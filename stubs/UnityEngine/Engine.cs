@@ -334,11 +334,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.Where(c => c.owner == owner && (routine == null || c.stack.Contains(routine)))) c.done = true;
-		}
-
 		static void RunCoroutines()
 		{
 			foreach (Coroutine c in coroutines.ToList())
@@ -375,13 +370,6 @@ namespace UnityEngine
 		{
 			invocations.Add(new Invocation { owner = owner, method = method, at = Time.time + delay, rate = rate });
 		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method) { return invocations.Any(i => i.owner == owner && i.method == method); }
 
 		static void RunInvocations()
 		{

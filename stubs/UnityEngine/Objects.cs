@@ -25,11 +25,9 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && destroyed; }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name; }
-		public int GetInstanceID() { return GetHashCode(); }
 
 		public static void Destroy(Object o) { Engine.Destroy(o, 0); }
 		public static void Destroy(Object o, float delay) { Engine.Destroy(o, delay); }
-		public static void DestroyImmediate(Object o) { Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -79,7 +77,6 @@ namespace UnityEngine
 		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy { get { return activeSelfFlag && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -116,7 +113,6 @@ namespace UnityEngine
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
-		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
@@ -134,7 +130,6 @@ namespace UnityEngine
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// "A/B/C" is a path from a root object; a plain name is searched everywhere. Active objects only.
 		public static GameObject Find(string name)
@@ -152,7 +147,6 @@ namespace UnityEngine
 			return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Live().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 	}
 
 	public class Component : Object
@@ -162,10 +156,8 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return go.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
@@ -174,7 +166,6 @@ namespace UnityEngine
 		public Collider2D collider2D { get { return go.collider2D; } }
 		public Camera camera { get { return go.camera; } }
 		public AudioSource audio { get { return go.audio; } }
-		public ParticleSystem particleSystem { get { return go.particleSystem; } }
 	}
 
 	public class Behaviour : Component
@@ -185,7 +176,6 @@ namespace UnityEngine
 			get { return enabledFlag; }
 			set { if (enabledFlag != value) { enabledFlag = value; Engine.EnabledChanged(this); } }
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && go.activeInHierarchy; } }
 	}
 
 	public class YieldInstruction { }
@@ -211,15 +201,8 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)Engine.Call(this, method)); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 		public void Invoke(string method, float delay) { Engine.Invoke(this, method, delay, -1); }
 		public void InvokeRepeating(string method, float delay, float rate) { Engine.Invoke(this, method, delay, rate); }
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-		public void CancelInvoke(string method) { Engine.CancelInvoke(this, method); }
-		public bool IsInvoking(string method) { return Engine.IsInvoking(this, method); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public enum Space { World, Self }
@@ -303,7 +286,6 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, scale.x), Div(v.y, scale.y), Div(v.z, scale.z));
 		}
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
 		public void Translate(Vector3 v, Space relativeTo = Space.Self)
 		{
@@ -333,13 +315,6 @@ namespace UnityEngine
 		// the old two-argument forms: turn about an axis through this transform's own position
 		public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle, axis) * rotation; }
 		public void RotateAroundLocal(Vector3 axis, float angle) { localRot = localRot * Quaternion.AngleAxis(angle, axis); }
-
-		public void LookAt(Vector3 target)
-		{
-			Vector3 d = (target - position).normalized;
-			float yaw = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, pitch = -Mathf.Asin(Mathf.Clamp(d.y, -1, 1)) * Mathf.Rad2Deg;
-			rotation = Quaternion.Euler(pitch, yaw, 0);
-		}
 
 		internal void CopyLocal(Transform from) { localPos = from.localPos; localRot = from.localRot; scale = from.scale; }
 	}

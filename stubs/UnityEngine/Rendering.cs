@@ -38,7 +38,6 @@ namespace UnityEngine
 		public float GetFloat(string property) { float f; return floats.TryGetValue(property, out f) ? f : 0; }
 		public void SetFloat(string property, float f) { floats[property] = f; }
 		public void SetTexture(string property, Texture t) { mainTexture = t; }
-		public bool HasProperty(string property) { return true; }
 	}
 
 	public class Renderer : Component
@@ -47,7 +46,6 @@ namespace UnityEngine
 		[SerializeField] Material sharedMat;
 		bool ownMaterial;
 		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
-		public bool isVisible { get { return enabledFlag && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial { get { return sharedMat; } set { sharedMat = value; ownMaterial = false; } }
 		// like Unity: reading material gives this renderer its own copy
 		public Material material
@@ -73,8 +71,6 @@ namespace UnityEngine
 		public TextAnchor anchor;
 		public TextAlignment alignment;
 		public float characterSize = 1, lineSpacing = 1, offsetZ;
-		public int fontSize;
-		public Font font;
 		public Color color = Color.white;
 	}
 
@@ -85,7 +81,6 @@ namespace UnityEngine
 		float startedAt = float.NegativeInfinity;
 		bool playing, paused;
 		public bool isPlaying { get { return playing && !paused && (loop || Time.time - startedAt < duration); } }
-		public bool isPaused { get { return paused; } }
 		public void Play() { if (!paused) startedAt = Time.time; playing = true; paused = false; }
 		public void Stop() { playing = paused = false; }
 		public void Pause() { if (isPlaying) paused = true; }
@@ -113,21 +108,18 @@ namespace UnityEngine
 		public void Play(ulong delay = 0) { startedAt = Time.time + delay / 44100f - (pausedAt >= 0 ? pausedAt : 0); pausedAt = -1; }
 		public void Stop() { startedAt = float.NegativeInfinity; pausedAt = -1; }
 		public void Pause() { if (isPlaying) pausedAt = Time.time - startedAt; }
-		public void PlayOneShot(AudioClip c) { }
 	}
 
 	/// <summary>An orthographic camera: orthographicSize is half the view's height in world units.</summary>
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 480, depth, nearClipPlane = 0.3f, farClipPlane = 1000;
-		public int cullingMask = -1;
 		float aspectSet;
 		public float aspect { get { return aspectSet > 0 ? aspectSet : (float)Screen.width / Screen.height; } set { aspectSet = value; } }
 
 		public static Camera main
 		{
-			get { return allCameras.FirstOrDefault(c => c.tag == "MainCamera") ?? allCameras.FirstOrDefault(); }
+			get { return allCameras.FirstOrDefault(c => c.tag == "MainCamera"); }
 		}
 		public static Camera[] allCameras
 		{

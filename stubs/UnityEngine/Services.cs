@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return Step; } }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 		internal static void Advance() { frameCount++; time += Step; }
 		internal static void Reset() { frameCount = 0; time = 0; }
@@ -24,8 +23,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None, Escape, Return, Space, Menu, LeftArrow, RightArrow, UpArrow, DownArrow,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+		Escape, Menu, LeftArrow, RightArrow, UpArrow, M, O, R, S, T, Y
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -39,18 +37,14 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static bool held, down, up;
-		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static bool down, up;
+		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; private set; }
 
-		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool anyKeyDown { get { return down || keysDown.Count > 0; } }
-		public static int touchCount { get { return held || up ? 1 : 0; } }
 		public static Touch GetTouch(int i)
 		{
 			return new Touch { fingerId = 0, position = mousePosition, phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : TouchPhase.Moved };
@@ -58,12 +52,12 @@ namespace UnityEngine
 
 		// ---------- host-facing: what the pointer and keys do in the next frame ----------
 		public static void MoveTo(float x, float y) { mousePosition = new Vector3(x, y, 0); }
-		public static void Press(float x, float y) { MoveTo(x, y); held = down = true; }
-		public static void Release(float x, float y) { MoveTo(x, y); held = false; up = true; }
-		public static void KeyDown(KeyCode k) { keysHeld.Add(k); keysDown.Add(k); }
-		public static void KeyUp(KeyCode k) { keysHeld.Remove(k); keysUp.Add(k); }
+		public static void Press(float x, float y) { MoveTo(x, y); down = true; }
+		public static void Release(float x, float y) { MoveTo(x, y); up = true; }
+		public static void KeyDown(KeyCode k) { keysDown.Add(k); }
+		public static void KeyUp(KeyCode k) { keysUp.Add(k); }
 		internal static void EndFrame() { down = up = false; keysDown.Clear(); keysUp.Clear(); }
-		internal static void Reset() { held = false; EndFrame(); keysHeld.Clear(); mousePosition = Vector3.zero; }
+		internal static void Reset() { EndFrame(); mousePosition = Vector3.zero; }
 	}
 
 	public static class Screen
@@ -80,22 +74,19 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate;
 		/// <summary>The folder that holds Resources/; the host may point it elsewhere.</summary>
 		public static string dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
 		public static string loadedLevelName { get; internal set; }
-		public static bool quitRequested { get; private set; }
 
 		public static void LoadLevel(string name) { Engine.LoadScene(name); }
 		public static void OpenURL(string url) { Debug.Log("[open URL] " + url); }
-		public static void Quit() { quitRequested = true; Debug.Log("[quit]"); }
+		public static void Quit() { Debug.Log("[quit]"); }
 	}
 
 	public class TextAsset : Object
 	{
 		public string text { get; internal set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
 	public static class Resources
@@ -166,8 +157,6 @@ namespace UnityEngine
 		static string Get(string key) { string v; return Values.TryGetValue(key, out v) ? v : null; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
 		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { Values[key] = value; }

@@ -117,12 +117,10 @@ public class UnitFactory : MonoBehaviour {
 		return go;
 	}
 
-	public static Medal SpawnGoldMedal(Vector3 pos) { return SpawnGoldMedal(pos, AnimationsSM); }
+	public static Medal SpawnGoldMedal(Vector3 pos) { return SpawnMedal(_instance.goldMedalPrefab, pos, AnimationsSM); }
 	public static Medal SpawnSilverMedal(Vector3 pos) { return SpawnSilverMedal(pos, AnimationsSM); }
-	public static Medal SpawnBronzeMedal(Vector3 pos) { return SpawnBronzeMedal(pos, AnimationsSM); }
-	public static Medal SpawnGoldMedal(Vector3 pos, SpriteManager spriteManager) { return SpawnMedal(_instance.goldMedalPrefab, pos, spriteManager); }
+	public static Medal SpawnBronzeMedal(Vector3 pos) { return SpawnMedal(_instance.bronzeMedalPrefab, pos, AnimationsSM); }
 	public static Medal SpawnSilverMedal(Vector3 pos, SpriteManager spriteManager) { return SpawnMedal(_instance.silverMedalPrefab, pos, spriteManager); }
-	public static Medal SpawnBronzeMedal(Vector3 pos, SpriteManager spriteManager) { return SpawnMedal(_instance.bronzeMedalPrefab, pos, spriteManager); }
 
 	// medals are not put under the unit parent: every child there is a unit
 	static Medal SpawnMedal(Medal prefab, Vector3 pos, SpriteManager spriteManager) {
