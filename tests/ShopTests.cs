@@ -110,6 +110,7 @@ public class ShopTests
 	{
 		StartShop(0, 0);
 		Assert.False(PlayerInfo.IsSlotUnlocked(SlotEnum.MACHINE_GUN_C));
+		Assert.Contains("Slot_MACHINE_GUN_C icon locked\n", Commands.Show());
 		StartShop(0, 1);
 		Assert.True(PlayerInfo.IsSlotUnlocked(SlotEnum.MACHINE_GUN_C));
 		Assert.True(PlayerInfo.IsItemUnlocked("anti_vehicle_gun", SlotEnum.MACHINE_GUN_L));
