@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,16 +24,17 @@ public class TutorialTests
 	}
 
 	[Theory]
-	[InlineData("targeting", 0, 0, "Targeting", true)]
-	[InlineData("multitargeting", 0, 1, "Multiple targeting", false)]
-	[InlineData("grenade", 0, 2, "Special weapons", true)]
-	[InlineData("artillery", 1, 3, "Artillery", true)]
-	public void ATutorialStartsOnItsPhasesSpawnsEndsWithATapAndIsNotShownAgain(string tutorial, int level, int day, string title, bool demonstrationKills)
+	[InlineData("targeting", 0, 0, "Targeting")]
+	[InlineData("multitargeting", 0, 1, "Multiple targeting")]
+	[InlineData("grenade", 0, 2, "Special weapons")]
+	[InlineData("artillery", 1, 3, "Artillery")]
+	public void ATutorialStartsOnItsPhasesSpawnsEndsWithATapAndIsNotShownAgain(string tutorial, int level, int day, string title)
 	{
 		string prefs = Harness.NewPrefs();
 		StartPhaseWith(prefs, tutorial, level, day);
-		Harness.Wait(12);
-		Assert.Equal(demonstrationKills, Cameras.Tutorial.GetComponentsInChildren<BaseUnit>(true).Any(u => u.dead));
+		Func<bool> demonstrationKilled = () => Cameras.Tutorial.GetComponentsInChildren<BaseUnit>(true).Any(u => u.dead);
+		for (float t = 0; t < 16 && !demonstrationKilled(); t += 0.25f) Harness.Wait(0.25f);
+		Assert.True(demonstrationKilled());
 		EndItWithATap(title);
 		Assert.True(PlayerInfo.IsTutorialDone(tutorial));
 		Harness.Wait(5);

@@ -79,16 +79,17 @@ public class WeaponTests
 	}
 
 	[Fact]
-	public void AGrenadeOnAGroupOfSoldiersKillsAMember()
+	public void AGrenadeOnAGroupOfSoldiersKillsEveryMemberInsideTheBlast()
 	{
 		StartWith("grenade@SPECIAL_WEAPON_L");
 		UnitGroup group = (UnitGroup)Spawn(UnitNameEnum.SOLDIER_1, 0, 100);
 		group.SetMoveVector(Vector3.zero);
-		int members = group.members.Count;
-		Vector2 from = Commands.ScreenOf(GameObject.Find("SpecialWeaponL").transform.position), to = Commands.ScreenOf(group.members[0].transform.position);
+		BaseUnit[] members = group.members.ToArray();
+		Vector2 from = Commands.ScreenOf(GameObject.Find("SpecialWeaponL").transform.position), to = Commands.ScreenOf(group.transform.position);
 		Commands.Drag(from.x, from.y, to.x, to.y);
 		Harness.Wait(1.5f);
-		Assert.Equal(members - 1, group.members.Count);
+		Assert.True(members.Length > 1);
+		Assert.All(members, m => Assert.True(m.dead));
 	}
 
 	[Fact]

@@ -93,15 +93,19 @@ public class UnitGroup : BaseUnit {
 		}
 	}
 
-	/// <summary>A shot at the group hits its living member nearest to the bullet.</summary>
+	/// <summary>A shot at the group hits its living member nearest to the bullet; a blast hits every living member inside its radius.</summary>
 	public override int Hit(int damage, Gun gun, Bullet bullet, bool forceExplosion, float explX, float explY, float explRadius) {
-		Vector3 from = bullet != null ? bullet.transform.position : transform.position;
+		Vector3 from = bullet != null ? bullet.transform.position : forceExplosion ? new Vector3(explX, explY, 0) : transform.position;
+		bool blast = (bullet != null && bullet.IsExplosive) || forceExplosion;
+		float radius = bullet != null && bullet.IsExplosive ? bullet.hitArea.radius : explRadius;
 		BaseUnit target = null;
 		float best = float.MaxValue;
-		foreach (BaseUnit m in members) {
-			float d = (m.transform.position - from).sqrMagnitude;
-			if (!m.dead && d < best) {
-				best = d;
+		foreach (BaseUnit m in members.ToArray()) {
+			Vector2 offset = m.transform.position - from;
+			if (blast && !m.dead && offset.magnitude <= radius) {
+				m.Hit(damage, gun, bullet, forceExplosion, explX, explY, explRadius);
+			} else if (!blast && !m.dead && offset.sqrMagnitude < best) {
+				best = offset.sqrMagnitude;
 				target = m;
 			}
 		}
