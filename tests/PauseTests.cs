@@ -76,6 +76,7 @@ public class PauseTests
 		Harness.Tap("YES");
 		Harness.Wait(0.5f);
 		Assert.Equal(new[] { "MainMenu" }, Harness.ScenesAsked);
+		Assert.False(Object.FindObjectOfType<LoadingManager>().overlay.activeSelf);
 	}
 
 	[Fact]

@@ -33,6 +33,7 @@ public class StoreTests
 		Commands.Key(KeyCode.Escape);
 		Harness.Wait(0.5f);
 		Assert.Contains("MainMenu", Harness.ScenesAsked);
+		Assert.False(Object.FindObjectOfType<LoadingManager>().overlay.activeSelf);
 	}
 
 	[Fact]

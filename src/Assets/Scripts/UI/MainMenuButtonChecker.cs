@@ -8,6 +8,7 @@ public class MainMenuButtonChecker : MonoBehaviour {
 
 	void Awake() {
 		Locked = false;
+		LoadingManager.Reset();
 	}
 
 	void Update() {
