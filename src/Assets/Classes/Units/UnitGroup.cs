@@ -96,8 +96,8 @@ public class UnitGroup : BaseUnit {
 	/// <summary>A shot at the group hits its living member nearest to the bullet; a blast hits every living member inside its radius.</summary>
 	public override int Hit(int damage, Gun gun, Bullet bullet, bool forceExplosion, float explX, float explY, float explRadius) {
 		Vector3 from = bullet != null ? bullet.transform.position : forceExplosion ? new Vector3(explX, explY, 0) : transform.position;
-		bool blast = (bullet != null && bullet.IsExplosive) || forceExplosion;
-		float radius = bullet != null && bullet.IsExplosive ? bullet.hitArea.radius : explRadius;
+		bool explosive = bullet != null && bullet.IsExplosive, blast = explosive || forceExplosion;
+		float radius = explosive ? bullet.hitArea.radius : explRadius;
 		BaseUnit target = null;
 		float best = float.MaxValue;
 		foreach (BaseUnit m in members.ToArray()) {
