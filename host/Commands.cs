@@ -11,10 +11,11 @@ public static class Commands
 	public static string Run(string line)
 	{
 		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0) return "";
 		switch (w[0])
 		{
 			case "tap":
-				Vector2 p = w.Length == 3 ? new Vector2(F(w[1]), F(w[2])) : Locate(line.Substring(4).Trim());
+				Vector2 p = w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) ? new Vector2(x, y) : Locate(line.Substring(4).Trim());
 				Tap(p.x, p.y);
 				return "";
 			case "drag":

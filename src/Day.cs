@@ -66,7 +66,7 @@ public class Day
 		if(HasNextWave)
 		{
 			nextWave = currentWave+1;
-			nextWaveIn = waves[nextWave].startTime-dayTime;
+			nextWaveIn = Mathf.Max(waves[nextWave].startTime-dayTime, Time.deltaTime);
 		}
 		else
 		{				

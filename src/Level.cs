@@ -108,7 +108,7 @@ public class Level
 			days[i].Reset();
 		}
 		currentDay = 0;
-		if(days.Count > 0)
+		if(days.Count > 1)
 		{
 			nextDay = 1;
 		}

@@ -33,7 +33,7 @@ public class Wave {
         int i = 0;
         for (int j = 0; j < weights.Count; j++) {
             i += weights[j];
-            if (rand <= i) {
+            if (rand < i) {
                 return enemies[j];
             }
         }

@@ -11,6 +11,7 @@ public class BattleTests
 		Harness.StartBattle(prefs);
 		Harness.Wait(1.5f);
 		Assert.Equal("Normandy, Phase 1", GameObject.Find("AnimText").GetComponent<TextMesh>().text);
+		Assert.Equal("Backgrounds/bg_normandy", GameManager.GetInstance().background.renderer.material.mainTexture.name);
 
 		Harness.Fight(() => Harness.ScenesAsked.Contains("Shop"), 180);
 
@@ -39,6 +40,14 @@ public class BattleTests
 		wave.AddType(UnitNameEnum.JEEP_1, 0, "gold");
 		Assert.All(Enumerable.Range(0, 200), i => Assert.Equal(UnitNameEnum.SOLDIER_2, wave.RandomEnemy()));
 		Assert.Equal(UnitNameEnum.NONE, new Wave().RandomEnemy());
+		Wave even = new Wave();
+		even.AddType(UnitNameEnum.SOLDIER_1, 1, null);
+		even.AddType(UnitNameEnum.SOLDIER_2, 1, null);
+		Assert.Contains(UnitNameEnum.SOLDIER_2, Enumerable.Range(0, 200).Select(i => even.RandomEnemy()));
+
+		Level survival = LevelInfo.Get(LevelInfo.LevelCount - 1);
+		survival.SetDay(1);
+		Assert.Same(survival.days[0], survival.CurrentDay);
 	}
 
 	[Fact]

@@ -131,6 +131,9 @@ public class PauseTests
 		Harness.Wait(18);
 		Assert.IsType<UnitPopupState>(StateManager.CurrentState);
 		Assert.Contains("Jeeps are fast.", Commands.Show());
+		var wrap = System.Threading.Tasks.Task.Run(() => Func.BreakText("Flammenwerfertruppen attack", 10));
+		Assert.True(wrap.Wait(2000));
+		Assert.Equal("Flammenwe\nrfertrupp\nen attack\n", wrap.Result);
 		Harness.Wait(2);
 		Commands.Tap(320, 480);
 		Harness.Wait(1);

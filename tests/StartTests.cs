@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,16 @@ public class StartTests
 
 		Harness.Tap("Play");
 		Assert.Equal(new[] { "LevelSelect" }, Harness.ScenesAsked);
+
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("pl-PL");
+		try
+		{
+			Harness.Start(Harness.NewPrefs());
+			Assert.Equal(0.3f, ItemInfo.GetById("anti_infantry_gun").levels[0].fireRate);
+			Assert.Equal(3.5f, LevelInfo.Get(0).days[0].waves[1].spawnFreq);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]

@@ -27,6 +27,9 @@ public class StoreTests
 		Harness.Wait(1);
 		Assert.Contains("[billing] purchase of missions cancelled: no store", Harness.Log);
 		Assert.False(PlayerInfo.MissionsPurchased);
+		Harness.Tap("0 $");
+		Harness.Wait(1);
+		Assert.Contains("[billing] purchase of medals_125k cancelled: no store", Harness.Log);
 		Assert.False(InAppList.Locked);
 		Assert.False(InAppsInputManager.Locked);
 

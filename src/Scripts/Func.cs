@@ -62,6 +62,13 @@ public static class Func {
 					done = true;
 					break;
 				}
+				if(i == head+1) {
+					while(Char.IsWhiteSpace(txt, head))
+						head++;
+					builder.AppendLine(txt.Substring(head, tail-head));
+					head = tail;
+					break;
+				}
 			}
 			
 			tail = Mathf.Min(lineLength + head, txt.Length)-1;

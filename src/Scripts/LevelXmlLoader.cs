@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class LevelXmlLoader
@@ -132,8 +133,8 @@ public class LevelXmlLoader
                 else
                 {
                     Vector2 position = new Vector2();
-                    position.x = float.Parse(splitted[0].Trim());
-                    position.y = float.Parse(splitted[1].Trim());
+                    position.x = float.Parse(splitted[0].Trim(), CultureInfo.InvariantCulture);
+                    position.y = float.Parse(splitted[1].Trim(), CultureInfo.InvariantCulture);
 
                     gunPositions.Add(position);
                 }
@@ -214,8 +215,8 @@ public class LevelXmlLoader
                     }
                     wave.hasTutorial = true;
                 }; break;
-                case "time": wave.startTime = float.Parse(nodes[i].InnerText); break;
-                case "spawn_freq": wave.spawnFreq  = float.Parse(nodes[i].InnerText); break;
+                case "time": wave.startTime = float.Parse(nodes[i].InnerText, CultureInfo.InvariantCulture); break;
+                case "spawn_freq": wave.spawnFreq  = float.Parse(nodes[i].InnerText, CultureInfo.InvariantCulture); break;
                 case "enemies": {
                     XmlNodeList enemyNodeList = nodes[i].ChildNodes;
                     for (int j = 0; j < enemyNodeList.Count; j++) { 
@@ -241,40 +242,40 @@ public class LevelXmlLoader
                 case "gun1": 
                     {
                         l.gun1Dmg = int.Parse( nodes[i].Attributes["dmg"].Value );
-                        l.gun1Freq = float.Parse( nodes[i].Attributes["freq"].Value );
+                        l.gun1Freq = float.Parse( nodes[i].Attributes["freq"].Value, CultureInfo.InvariantCulture );
                     }; break;
                 case "gun2": 
                     {
                         l.gun2Dmg = int.Parse( nodes[i].Attributes["dmg"].Value );
-                        l.gun2Freq = float.Parse( nodes[i].Attributes["freq"].Value );
+                        l.gun2Freq = float.Parse( nodes[i].Attributes["freq"].Value, CultureInfo.InvariantCulture );
                     }; break;
                 case "gun3": 
                     {
                         l.gun3Dmg = int.Parse( nodes[i].Attributes["dmg"].Value );
-                        l.gun3Freq = float.Parse( nodes[i].Attributes["freq"].Value );
+                        l.gun3Freq = float.Parse( nodes[i].Attributes["freq"].Value, CultureInfo.InvariantCulture );
                     }; break;
                 case "artillery": 
                     {
                         l.artilleryDmg = int.Parse( nodes[i].Attributes["dmg"].Value );
-                        l.artilleryFreq = float.Parse( nodes[i].Attributes["freq"].Value );
+                        l.artilleryFreq = float.Parse( nodes[i].Attributes["freq"].Value, CultureInfo.InvariantCulture );
                     }; break;
                 case "slot1": 
                     {
                         l.slot1Dmg = int.Parse( nodes[i].Attributes["dmg"].Value );
-                        l.slot1Freq = float.Parse( nodes[i].Attributes["freq"].Value );
-                        l.slot1Radius = float.Parse( nodes[i].Attributes["radius"].Value );
+                        l.slot1Freq = float.Parse( nodes[i].Attributes["freq"].Value, CultureInfo.InvariantCulture );
+                        l.slot1Radius = float.Parse( nodes[i].Attributes["radius"].Value, CultureInfo.InvariantCulture );
                     }; break;
                 case "slot2": 
                     {
                         l.slot2Dmg = int.Parse( nodes[i].Attributes["dmg"].Value );
-                        l.slot2Freq = float.Parse( nodes[i].Attributes["freq"].Value );
-                        l.slot2Radius = float.Parse( nodes[i].Attributes["radius"].Value );
+                        l.slot2Freq = float.Parse( nodes[i].Attributes["freq"].Value, CultureInfo.InvariantCulture );
+                        l.slot2Radius = float.Parse( nodes[i].Attributes["radius"].Value, CultureInfo.InvariantCulture );
                     }; break;
                 case "slot3": 
                     {
                         l.slot3Dmg = int.Parse( nodes[i].Attributes["dmg"].Value );
-                        l.slot3Freq= float.Parse( nodes[i].Attributes["freq"].Value );
-                        l.slot3Radius = float.Parse( nodes[i].Attributes["radius"].Value );
+                        l.slot3Freq= float.Parse( nodes[i].Attributes["freq"].Value, CultureInfo.InvariantCulture );
+                        l.slot3Radius = float.Parse( nodes[i].Attributes["radius"].Value, CultureInfo.InvariantCulture );
                     }; break;
             }
         }

@@ -86,7 +86,7 @@ public class SoundManager : MonoBehaviour {
 
         lastAudioSource = src;
 
-        yield return new WaitForSeconds(src.clip.length + delay);
+        yield return new WaitForSeconds(src.clip.length / pitch + delay);
         audioSources.Free(src);
 
         if (lastAudioSource == src) { //To prevent disabled sources.

@@ -30,11 +30,12 @@ public class TextureLoader : MonoBehaviour
         string absolutePath = "file://" + Application.dataPath + "/" + path;
         WWW www = new WWW(absolutePath);
         
-        while(!www.isDone)
-            if (www.error != null) {
-                Debug.LogError("Error while loading texture from '" + absolutePath + "': " + www.error);
-                return null;
-            }
+        while(!www.isDone) { }
+        
+        if (www.error != null) {
+            Debug.LogError("Error while loading texture from '" + absolutePath + "': " + www.error);
+            return null;
+        }
             
         return www.texture;
     }

@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 public class ShopItemXmlLoader
 {
@@ -140,10 +141,10 @@ public class ShopItemXmlLoader
                     level.dmgVehicle = Int32.Parse(nodes[i].InnerText);
                     break;
                 case "dmg_area":
-                    level.dmgArea = Single.Parse(nodes[i].InnerText);
+                    level.dmgArea = Single.Parse(nodes[i].InnerText, CultureInfo.InvariantCulture);
                     break;
                 case "fire_rate":
-                    level.fireRate = Single.Parse(nodes[i].InnerText);
+                    level.fireRate = Single.Parse(nodes[i].InnerText, CultureInfo.InvariantCulture);
                     break;
                 case "stars_infantry":
                     level.starsInfantry = Int32.Parse(nodes[i].InnerText);
@@ -152,7 +153,7 @@ public class ShopItemXmlLoader
                     level.starsVehicle = Int32.Parse(nodes[i].InnerText);
                     break;
                 case "value":
-                    level.val = Single.Parse(nodes[i].InnerText);
+                    level.val = Single.Parse(nodes[i].InnerText, CultureInfo.InvariantCulture);
                     break;
                 case "unlock_level":
                     level.unlockLevel = Int32.Parse(nodes[i].InnerText);
