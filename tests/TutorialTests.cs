@@ -23,6 +23,12 @@ public class TutorialTests
 		Assert.True(Cameras.Main.enabled);
 	}
 
+	/// <summary>Each bunker gun's infantry damage and fire rate.</summary>
+	static string GunStats()
+	{
+		return string.Join(" ", UnityEngine.Object.FindObjectOfType<Bunker>().guns.Select(g => g.GetComponent<Gun>()).Where(g => g != null).Select(g => g.damageInfantry + "/" + g.shotFreq));
+	}
+
 	[Theory]
 	[InlineData("targeting", 0, 0, "Targeting")]
 	[InlineData("multitargeting", 0, 1, "Multiple targeting")]
@@ -37,12 +43,15 @@ public class TutorialTests
 		Assert.True(demonstrationKilled());
 		EndItWithATap(title);
 		Assert.True(PlayerInfo.IsTutorialDone(tutorial));
+		Assert.False(tutorial == "artillery" && TutorialObjects.ArtilleryButton.gameObject.active);
 		Harness.Wait(5);
 		Assert.Same(GameManager.GetInstance(), StateManager.CurrentState);
+		string guns = GunStats();
 
 		Harness.StartBattle(prefs, level, day);
 		Harness.Wait(12);
 		Assert.Same(GameManager.GetInstance(), StateManager.CurrentState);
+		Assert.Equal(guns, GunStats());
 	}
 
 	[Fact]

@@ -45,6 +45,7 @@ public class ArtilleryTutorial : BaseTutorial
 		tutButton = TutorialObjects.ArtilleryButton;
 		if (tutButton.gun == null)
 		{
+			buttonWasNull = true;
 			GameObject gameObject = UnitFactory.CreateWeaponFromPrefab(WeaponPrefabs.Get("flame_gun"), bunkerSM);
 			Gun component = gameObject.GetComponent<Gun>();
 			component.SetItemParams(ItemInfo.GetById("flame_gun"));

@@ -17,6 +17,8 @@ public class MultiTargetingTutorialOld : BaseTutorial {
 
     prevTarget1 = crosshair1.gun.target;
     prevTarget2 = crosshair2.gun.target;
+    origDamage = (int)crosshair2.gun.damageInfantry;
+    origFreq = crosshair2.gun.shotFreq;
   }
 
   public override void SetName() {
@@ -94,8 +96,6 @@ public class MultiTargetingTutorialOld : BaseTutorial {
     crosshair2.gun.Unpause();
 
     // make the guns identical
-    origDamage = (int)crosshair2.gun.damageInfantry;
-    origFreq = crosshair2.gun.shotFreq;
     crosshair2.gun.damageInfantry = crosshair1.gun.damageInfantry;
     crosshair2.gun.shotFreq = crosshair1.gun.shotFreq;
 
