@@ -100,6 +100,21 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AGroupStartsAndStopsShootingWithEachOfItsMembers()
+	{
+		Harness.StartBattle(Harness.NewPrefs());
+		Harness.Wait(6);
+		UnitGroup group = (UnitGroup)GameManager.UnitSpawner.SpawnUnit(UnitNameEnum.SOLDIER_1, null, new Vector3(0, 0, 0), 2);
+		group.members[0].transform.position = new Vector3(0, ScreenInfo.Height / 2, UnitSpawner.UNIT_Z);
+		Assert.False(group.activity.StartShoot());
+		Assert.False(group.members[1].activity.tooEarlyToShoot);
+		Assert.True(group.members[1].activity.isPreparing);
+
+		group.activity.EndBlocked();
+		Assert.False(group.members[1].activity.isPreparing);
+	}
+
+	[Fact]
 	public void ATappedMedalAddsToTheScoreOnce()
 	{
 		Harness.StartBattle(Harness.NewPrefs());

@@ -92,7 +92,7 @@ public class GroupActivity : BaseUnitActivity {
         tooEarlyToShoot = false;
 
         for (int i = 0; i < grp.members.Count; i++) {
-            allOpen = allOpen && grp.members[i].activity.StartShoot();
+            allOpen = grp.members[i].activity.StartShoot() && allOpen;
             tooEarlyToShoot = tooEarlyToShoot || grp.members[i].activity.tooEarlyToShoot;
         }
 
@@ -105,7 +105,7 @@ public class GroupActivity : BaseUnitActivity {
             grp.members[i].activity.StartBlocked();
         }
     }
-    public virtual void EndBlocked() {
+    public override void EndBlocked() {
         base.EndBlocked();
         for (int i = 0; i < grp.members.Count; i++) {
             grp.members[i].activity.EndBlocked();
