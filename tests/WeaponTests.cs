@@ -56,6 +56,16 @@ public class WeaponTests
 		Harness.Wait(3);
 		Assert.True(inFlames.dead);
 		Assert.False(farAway.dead);
+
+		string prefs = Harness.NewPrefs();
+		Harness.Start(prefs);
+		Harness.Equip("flame_gun", SlotEnum.ARTILLERY_L);
+		PlayerInfo.PurchaseItem(ItemInfo.GetById("flame_gun"), 1, SlotEnum.ARTILLERY_L, false);
+		Harness.StartBattle(prefs, 1, 0);
+		Harness.Wait(6);
+		Harness.Tap("ArtilleryLeft");
+		Harness.Wait(11);
+		Assert.True(((FlameGun)GameObject.Find("ArtilleryLeft").GetComponent<HeavyWeaponButton>().gun).flames.isPlaying);
 	}
 
 	[Fact]

@@ -121,6 +121,7 @@ public class FlameGunOld : Gun
 		}
         foreach (BaseUnit u in toRemoveFromQueue) {
             burningQueue.Remove(u);
+            burningUnits.Remove(u);
         }
         toRemoveFromQueue.Clear();
 

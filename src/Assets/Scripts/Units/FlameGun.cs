@@ -126,6 +126,7 @@ public class FlameGun : Gun
 		}
         foreach (int u in toRemoveFromQueue) {
             burningQueue.Remove(u);
+            burningUnits.Remove(u);
         }
         toRemoveFromQueue.Clear();
 
@@ -393,7 +394,6 @@ public class FlameGun : Gun
         itemLevel = PlayerInfo.GetItemLevel(item.id, slot);
         if (itemLevel < 0) itemLevel = 0;
         maxAmmo = (int)item.ValueAtLevel(itemLevel);
-        maxAmmo = 20;
         ammo = 0;
     }
 
