@@ -36,7 +36,7 @@ public abstract class Pool<T>
 	}
 	
 	public void Fill() {
-		for(int i=0; i<freeObjects.Capacity; i++) {
+		for(int i=freeObjects.Count; i<freeObjects.Capacity; i++) {
 			Free(NewObject());
 		}
 	}

@@ -135,6 +135,14 @@ public class BunkerWeapon : MonoBehaviour
 	{
 		slot = newSlot;
 		SetParams();
+		if (bullets != null)
+		{
+			foreach (Bullet b in bullets)
+			{
+				b.SetDamage(damageInfantry, damageVehicle);
+				b.SetRadius(dmgRadius);
+			}
+		}
 	}
 	
 	public void SetParams()
