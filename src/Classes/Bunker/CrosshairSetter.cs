@@ -226,7 +226,7 @@ public class CrosshairSetter : MonoBehaviour
 
     public Crosshair GetFirstIdlePCKM(BaseUnit potentialTarget, bool reallyIdle)
     {
-        int start = (currentCKM + 1) % Bunker.GunCount;
+        int start = (currentPCKM + 1) % Bunker.GunCount;
         for (int i = 0; i < Bunker.GunCount; i++)
         {
             int index = (start + i) % Bunker.GunCount;

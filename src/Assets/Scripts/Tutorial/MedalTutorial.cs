@@ -66,6 +66,7 @@ public class MedalTutorial : BaseTutorial
 
 	public override void Exit()
 	{
+		chain.destroy();
 		base.Exit();
 		medal.gameObject.active = false;
 		Debugger.Log(playerScore);

@@ -99,11 +99,11 @@ public class Bullet : MonoBehaviour, Poolable
 			float progress = dist / targetDist;
 			if (progress <= 0.5f)
 			{
-				sprite.Scale = Mathf.Lerp(startScale, midScale, progress * 2);
+				sprite.Scale = Mathf.Lerp(endScale, midScale, progress * 2);
 			}
 			else
 			{
-				sprite.Scale = Mathf.Lerp(midScale, endScale, (progress - 0.5f) * 2);
+				sprite.Scale = Mathf.Lerp(midScale, startScale, (progress - 0.5f) * 2);
 			}
 			int limit = hitArea == null ? 500 : 5;
 			if (dist < limit || progress >= 1f || progress > lastProgress)
