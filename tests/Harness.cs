@@ -30,6 +30,7 @@ public static class Harness
 		LevelInfo.Reset();
 		ItemInfo.Reset();
 		ShopList.rateApp = ShopList.openInapps = ShopList.itemLocked = false;
+		LoadingManager.Hide();
 		Log.Clear();
 		ScenesAsked.Clear();
 		Debug.Output = Log.Add;
