@@ -57,7 +57,7 @@ public class LevelSelectInputManager : MonoBehaviour {
                     return true;
                 }
             } else if (buttons[i].collider2D != null) {
-                if (buttons[i].collider2D.OverlapPoint(Input.mousePosition)) {
+                if (buttons[i].collider2D.OverlapPoint(wp)) {
                     if (LevelSelectManager.RepeatBg.activeInHierarchy && !buttons[i].transform.IsChildOf(LevelSelectManager.RepeatBg.transform)) continue;
                     AutoSpriteBase buttonSprite = buttons[i].GetComponent<AutoSpriteBase>();
                     if (buttonSprite != null && buttonSprite.IsHidden()) continue;

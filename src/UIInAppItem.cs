@@ -218,6 +218,8 @@ public class UIInAppItem: UIFadingButton
 			if(pickMe != null)
 			{
 				Go.killAllTweensWithTarget(pickMe);
+				manager.removeElement(pickMe);
+				children.Remove(pickMe);
 				pickMe = null;
 			}
 			if(pickMeVisible && pickMe == null)

@@ -44,12 +44,17 @@ public class LevelSelectTests
 		Assert.Equal(1f, Object.FindObjectOfType<LevelSelectManager>().locked.color.a);
 		Assert.DoesNotContain("ButtonFight", Screen);
 		Commands.Tap(320, 80);
+		Commands.Key(KeyCode.UpArrow);
 		Harness.Wait(2);
 		Assert.Empty(Harness.ScenesAsked);
 
 		Commands.Key(KeyCode.LeftArrow);
 		Harness.Wait(2);
 		Assert.Contains("Ardennes", Screen);
+		Commands.Key(KeyCode.UpArrow);
+		Commands.Key(KeyCode.UpArrow);
+		Harness.Wait(2);
+		Assert.Equal(new[] { "Shop" }, Harness.ScenesAsked);
 	}
 
 	[Fact]

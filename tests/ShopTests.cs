@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +61,13 @@ public class ShopTests
 	[Fact]
 	public void UpgradingTakesTheNextLevelsPriceAndALockedLevelIsRefused()
 	{
+		UnityEngine.Screen.width = 720;
+		try { Upgrade(); }
+		finally { UnityEngine.Screen.width = 640; }
+	}
+
+	static void Upgrade()
+	{
 		StartShop(1000);
 		OpenSlot(SlotEnum.MACHINE_GUN_L);
 		TapRow("ANTI-INFANTRY GUN");
@@ -67,9 +75,13 @@ public class ShopTests
 		Answer("YES");
 		Assert.Equal(700, PlayerInfo.Score);
 		Assert.Equal(1, PlayerInfo.GetItemLevel("anti_infantry_gun", SlotEnum.MACHINE_GUN_L));
+		UIShopItem row = Object.FindObjectsOfType<UIToolkit>().SelectMany(t => t.Elements).OfType<UIShopItem>().First(r => r.shopItem.id == "anti_infantry_gun");
+		Assert.Equal(0.8f, row.buyText.localScale.x);
+		Assert.Equal(ScreenInfo.WidthFactor, row.name.localScale.x);
 
 		TapRow("ANTI-INFANTRY GUN");
 		Assert.Contains("Further upgrades will be", Commands.Show());
+		Assert.Equal(ScreenInfo.WidthFactor, Object.FindObjectOfType<ShopList>().modalText.localScale.x);
 		Answer("OK");
 		Assert.Equal(700, PlayerInfo.Score);
 		Assert.Equal(1, PlayerInfo.GetItemLevel("anti_infantry_gun", SlotEnum.MACHINE_GUN_L));

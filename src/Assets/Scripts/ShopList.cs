@@ -313,7 +313,7 @@ public class ShopList : MonoBehaviour {
         _Fade(0.3f, 0.7f);
         modalText.text = Func.BreakText(text, lineLength);
         Vector3 scale = modalText.localScale;
-        scale.x *= ScreenInfo.WidthFactor;
+        scale.x = ScreenInfo.WidthFactor;
         modalText.localScale = scale;
         yesText.text = yes == "YES" ? TextManager.Get(yes) : yes;
         noText.text = no == "NO" ? TextManager.Get(no) : no;

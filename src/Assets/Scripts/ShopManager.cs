@@ -373,7 +373,7 @@ public class ShopManager : MonoBehaviour
 			ShopList.ShowModal("aaa", null, "A", "B", 28, 0.0f, 0.0f);
 		}
 
-		if (Input.GetKeyUp (KeyCode.Escape)) {
+		if (Input.GetKeyUp (KeyCode.Escape) && !isExiting) {
 			if (ShopList.IsShowingModal) {
 				ShopList.HideModal ();
 				return;

@@ -178,6 +178,7 @@ public class SurvivalManager : MonoBehaviour {
 			return;
 
 		if (Input.GetKeyUp(KeyCode.UpArrow)) {
+			inputLocked = true;
 			EnterLevel();
 		} 
 		else if (Input.GetKeyUp(KeyCode.Escape)) {
@@ -565,10 +566,12 @@ public class SurvivalManager : MonoBehaviour {
 	
 		if (btnNext.contains(pos)) 
 		{
+			inputLocked = true;
 			SMUtils.colorTo(btnNext, 0.2f, new Color(1, 1, 0, 0.6f)).setOnCompleteHandler( tween => { _NextPhoto(); SMUtils.colorTo(btnNext, 0.3f, Color.white); });
 		}
 		else if (btnPrev.contains(pos))
 		{
+			inputLocked = true;
 			SMUtils.colorTo(btnPrev, 0.2f, new Color(1, 1, 0, 0.6f)).setOnCompleteHandler( tween => { _PrevPhoto(); SMUtils.colorTo(btnPrev, 0.3f, Color.white); } );
 		}
 	}

@@ -138,7 +138,8 @@ public class LevelSelectManager : MonoBehaviour {
 			_NextPhoto();
 		} else if (Input.GetKeyUp (KeyCode.LeftArrow)) {
 			_PrevPhoto();
-		} else if (Input.GetKeyUp (KeyCode.UpArrow)) {
+		} else if (Input.GetKeyUp (KeyCode.UpArrow) && !btnFight.IsHidden()) {
+			inputLocked = true;
 			EnterLevel();
 		} else if (Input.GetKeyUp (KeyCode.Escape)) {
 			LoadingManager.LoadScene ("MainMenu");
@@ -543,11 +544,13 @@ public class LevelSelectManager : MonoBehaviour {
 		if (inputLocked) return;
 		
 		if (btnNext.contains (pos)) {
+			inputLocked = true;
 			btnNext.colorTo (0.2f, new Color (1, 1, 0, 0.6f)).setOnCompleteHandler (delegate(AbstractTween tween) {
 				_NextPhoto();
 				btnNext.colorTo (0.3f, Color.white);
 			});
 		} else if (btnPrev.contains (pos)) {
+			inputLocked = true;
 			btnPrev.colorTo (0.2f, new Color (1, 1, 0, 0.6f)).setOnCompleteHandler (delegate(AbstractTween tween) {
 				_PrevPhoto();
 				btnPrev.colorTo (0.3f, Color.white);
@@ -627,7 +630,7 @@ public class LevelSelectManager : MonoBehaviour {
 		modalText.text = Func.BreakText (text, lineLength);
 		
 		Vector3 scl = modalText.localScale;
-		scl.x *= ScreenInfo.WidthFactor;
+		scl.x = ScreenInfo.WidthFactor;
 		modalText.localScale = scl;
 		
 		yesText.text = yes;

@@ -69,8 +69,8 @@ public class SocialManager : MonoBehaviour
 	{
 		if (!instance.authenticated) {
 			if (instance.shouldShowLeaderboards) return;
-			instance.Authenticate();
 			instance.shouldShowLeaderboards = true;
+			instance.Authenticate();
 			return;
 		}
 		

@@ -59,6 +59,9 @@ public class TextShadow : MonoBehaviour
             
             shadowTr.parent = mainTr;
         }
+        shadowMat = shadow.renderer.material;
+        shadowTr = shadow.transform;
+        shadowRend = shadow.renderer;
     }
 
     // Use this for initialization

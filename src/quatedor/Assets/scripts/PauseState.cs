@@ -84,7 +84,7 @@ public class PauseState : FSMState<StateManager> {
                 _tmp.x = ScreenInfo.Width / 4f;
             }
 
-            if(index == elements.Length - 1) {
+            if(index != elements.Length - 1) {
                 Go.to(el, 0.3f + index * delay, new TweenConfig()
                 .position(_tmp, false)
                 .setEaseType(EaseType.BackOut)

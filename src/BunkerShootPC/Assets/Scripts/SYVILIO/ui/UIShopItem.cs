@@ -187,7 +187,7 @@ public class UIShopItem : UIFadingButton
 		}
 		
 		Vector3 s = name.localScale;
-		s.x *= ScreenInfo.WidthFactor;
+		s.x = ScreenInfo.WidthFactor;
 		name.localScale = s;
 
 		if (!PlayerInfo.IsItemUnlocked(shopItem.id, slot))
@@ -314,7 +314,7 @@ public class UIShopItem : UIFadingButton
 			{
 				buyText.text = TextManager.Get( "UPGRADE" );
 				Vector3 s = buyText.localScale;
-				s.x *= 0.8f;
+				s.x = 0.8f;
 				buyText.localScale = s;
 			}
 		}
@@ -592,7 +592,7 @@ public class UIShopItem : UIFadingButton
 		if (touch.fingerId == fingerId && touch.phase == TouchPhase.Ended)
 		{
 			Debug.Log ("jea");
-			OnEquipOrBuy ( this );
+			if (wasInside) OnEquipOrBuy ( this );
 			fingerId = -1;
 		}
 	}
@@ -838,6 +838,13 @@ public class UIShopItem : UIFadingButton
 			if (s != null)
 			{
 				manager.removeElement( s );
+			}
+			
+			UITextInstance t = c as UITextInstance;
+			
+			if (t != null)
+			{
+				t.clear();
 			}
 		}
 	}
