@@ -106,9 +106,9 @@ public class LevelGenerator {
         wave.enemies.Clear();
         int add = Random.Range(1, 6);
         for(int i = 0; i < add; i++) {
-            int fun = Random.Range(0, 2);
+            int kind = Random.Range(0, 2);
             try {
-                if (fun == 0) {
+                if (kind == 0) {
                     wave.AddType(RandomInfantry(), Random.Range(5, 10), null);
                 } else {
                     wave.AddType(RandomVehicle(), Random.Range(5, 10), null);

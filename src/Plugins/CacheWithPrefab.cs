@@ -22,7 +22,7 @@ public class CacheWithPrefab<T> : IEnumerable<T> where T : Component {
 
 	public void Fill() {
 		while (items.Count < size) {
-			items.Add((T)Object.Instantiate(prefab));
+			items.Add(Object.Instantiate(prefab));
 		}
 	}
 

@@ -54,8 +54,7 @@ public class PoolWithPrefab<T>: Pool<T> where T: UnityEngine.Object
 	public void SetActive(Boolean active) {
 		for(int i=0; i<freeObjects.Count; i++)
 		{
-			UnityEngine.Object obj = (UnityEngine.Object)freeObjects[i];
-			GameObject gameObj = obj as GameObject;
+			GameObject gameObj = freeObjects[i] as GameObject;
 			if(gameObj != null)
 				gameObj.SetActiveRecursively(active);
 		}
