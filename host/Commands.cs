@@ -10,31 +10,31 @@ public static class Commands
 	/// <summary>Runs one command; returns what it has to say (empty for most).</summary>
 	public static string Run(string line)
 	{
-		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-		if (w.Length == 0) return "";
-		switch (w[0])
+		string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return "";
+		switch (words[0])
 		{
 			case "tap":
-				Vector2 p = w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) ? new Vector2(x, y) : Locate(line.Substring(4).Trim());
+				Vector2 p = words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) ? new Vector2(x, y) : Locate(line.Substring(4).Trim());
 				Tap(p.x, p.y);
 				return "";
 			case "drag":
-				Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4]));
+				Drag(ParseFloat(words[1]), ParseFloat(words[2]), ParseFloat(words[3]), ParseFloat(words[4]));
 				return "";
 			case "key":
-				Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+				Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 				return "";
 			case "wait":
-				Engine.RunSeconds(F(w[1]));
+				Engine.RunSeconds(ParseFloat(words[1]));
 				return "";
 			case "show":
 				return Show();
 			default:
-				throw new ArgumentException("unknown command: " + w[0]);
+				throw new ArgumentException("unknown command: " + words[0]);
 		}
 	}
 
-	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+	static float ParseFloat(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 	public static void Tap(float x, float y)
 	{

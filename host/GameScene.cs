@@ -102,8 +102,8 @@ public static partial class Scenes
 		GameManager gm = Add<GameManager>("GameManager");
 		gm.cam = main;
 		gm.statusText = Text("StatusText", gm.transform, new Vector3(0, 400, 0), "");
-		gm.animText = Text("AnimText", gm.transform, new Vector3(0, 960, 0), "");
-		gm.animText2 = Text("AnimText2", gm.transform, new Vector3(640, 0, 0), "");
+		gm.animText = Text("AnimText", gm.transform, new Vector3(0, ScreenInfo.Height, 0), "");
+		gm.animText2 = Text("AnimText2", gm.transform, new Vector3(ScreenInfo.Width, 0, 0), "");
 		gm.continueText = Text("ContinueText", gm.transform, new Vector3(0, -300, 0), "");
 		gm.survivalScoreText = Text("SurvivalScoreText", gm.transform, new Vector3(0, 360, 0), "");
 		gm.facebookContainer = Text("FacebookContainer", null, new Vector3(0, -200, 0), "").gameObject;
@@ -143,7 +143,7 @@ public static partial class Scenes
 		tut.crosshair1 = CrosshairObject("TutorialCrosshair1");
 		tut.crosshair2 = CrosshairObject("TutorialCrosshair2");
 		tut.finger = Sprite("Finger", null, new Vector3(0, -300, -50), 60, 80).GetComponent<PackedSprite>();
-		tut.vignette = Sprite("Vignette", null, new Vector3(0, 0, -40), 640, 960).GetComponent<PackedSprite>();
+		tut.vignette = Sprite("Vignette", null, new Vector3(0, 0, -40), ScreenInfo.Width, ScreenInfo.Height).GetComponent<PackedSprite>();
 		tut.smash = Sprite("Smash", null, new Vector3(0, 150, -30), 300, 300).GetComponent<PackedSprite>();
 		tut.tutorialText = Text("TutorialText", null, new Vector3(0, 300, -60), "");
 		tut.unitPopupText = Text("UnitPopupText", null, new Vector3(0, -150, -60), "");
@@ -251,8 +251,8 @@ public static partial class Scenes
 			b.checkLimit = 0.05f;
 			b.speed = 6;
 		}
-		if (b is MortarGunBullet)
-			((MortarGunBullet)(Bullet)b).shadowPrefab = Sprite("Shadow", null, Vector3.zero, 30, 15).GetComponent<PackedSprite>();
+		if (b is MortarGunBullet mortar)
+			mortar.shadowPrefab = Sprite("Shadow", null, Vector3.zero, 30, 15).GetComponent<PackedSprite>();
 		return b;
 	}
 

@@ -15,7 +15,7 @@ public static partial class Scenes
 		m.modalManager = modalManager;
 		m.list = Obj("List", new Vector3(0, 0, 50)).transform;
 		m.background = Obj("Background", new Vector3(0, 0, 900)).transform;
-		m.border = Sprite("Border", null, new Vector3(0, 0, 100), 640, 960).GetComponent<PackedSprite>();
+		m.border = Sprite("Border", null, new Vector3(0, 0, 100), ScreenInfo.Width, ScreenInfo.Height).GetComponent<PackedSprite>();
 		m.backButton = Button("BackButton", null, new Vector3(-220, -440, 0), 160, 70, Anim("Back", 1)).gameObject;
 		m.backButton.AddComponent<LoadSceneButton>();
 		m.restoreButton = Button("RestoreButton", null, new Vector3(200, -440, 0), 200, 70, Anim("en", 1)).gameObject;
