@@ -712,9 +712,9 @@ public class PlayerInfo : MonoBehaviour {
 
 		// Load level days
 		
-		string ali = PlayerPrefs.GetString("levelDays", string.Empty);
+		string savedDays = PlayerPrefs.GetString("levelDays", string.Empty);
 		
-		foreach (string i in ali.Split(new char[] { ';' })) {
+		foreach (string i in savedDays.Split(new char[] { ';' })) {
 			string[] nameVal = i.Split(new char[] { '=' });
 			if (nameVal.Length == 2) {
 				int l = int.Parse(nameVal[0]);
@@ -726,9 +726,9 @@ public class PlayerInfo : MonoBehaviour {
 		
 		// level finished
 		
-		string lali = PlayerPrefs.GetString("levelFinished", string.Empty);
+		string savedFinished = PlayerPrefs.GetString("levelFinished", string.Empty);
 		
-		foreach (string i in lali.Split(new char[] { ';' })) {
+		foreach (string i in savedFinished.Split(new char[] { ';' })) {
 			string[] nameVal = i.Split(new char[] { '=' });
 			if (nameVal.Length == 2) {
 				int l = int.Parse(nameVal[0]);
@@ -740,10 +740,10 @@ public class PlayerInfo : MonoBehaviour {
 
 		// Load level stars
 		
-		string als = PlayerPrefs.GetString("levelStars", string.Empty);
+		string savedStars = PlayerPrefs.GetString("levelStars", string.Empty);
 		
-		int i0 = 0;
-		foreach (string levelStr in als.Split(new char[] { ';' })) {
+		int levelNo = 0;
+		foreach (string levelStr in savedStars.Split(new char[] { ';' })) {
 			if(levelStr.Length == 0) {
 				continue;
 			}
@@ -753,20 +753,20 @@ public class PlayerInfo : MonoBehaviour {
 			for(int i = 0; i < day.Length; i ++) {
 				int s = int.Parse(day[i]);
 				
-				if(i < levelStars[i0].Length) {
-					levelStars[i0][i] = s;
+				if(i < levelStars[levelNo].Length) {
+					levelStars[levelNo][i] = s;
 				}
 			}
 			
-			i0 ++;
+			levelNo ++;
 		}
 		
 		// Load level retries
 		
-		string als2 = PlayerPrefs.GetString("levelRetries", string.Empty);
+		string savedRetries = PlayerPrefs.GetString("levelRetries", string.Empty);
 		
-		i0 = 0;
-		foreach (string levelStr in als2.Split(new char[] { ';' })) {
+		levelNo = 0;
+		foreach (string levelStr in savedRetries.Split(new char[] { ';' })) {
 			if(levelStr.Length == 0) {
 				continue;
 			}
@@ -776,12 +776,12 @@ public class PlayerInfo : MonoBehaviour {
 			for(int i = 0; i < day.Length; i ++) {
 				int s = int.Parse(day[i]);
 				
-				if(i < levelRetries[i0].Length) {
-					levelRetries[i0][i] = s;
+				if(i < levelRetries[levelNo].Length) {
+					levelRetries[levelNo][i] = s;
 				}
 			}
 			
-			i0 ++;
+			levelNo ++;
 		}
 		
 		// Load score
@@ -870,87 +870,87 @@ public class PlayerInfo : MonoBehaviour {
 		
 		string pi = string.Empty;
 		foreach (string i in purchasedItems.Keys) {
-			string hyp = i + "=" + purchasedItems[i];
+			string entry = i + "=" + purchasedItems[i];
 			if (pi == string.Empty) {
-				pi += hyp;
+				pi += entry;
 			}
 			else {
-				pi += ";" + hyp;
+				pi += ";" + entry;
 			}
 		}
 		PlayerPrefs.SetString("purchasedItems", pi);
 
 		string tut = string.Empty;
 		foreach (string i in tutorialDone.Keys) {
-			string hyp = i + "=" + (tutorialDone[i] ? "1" : "0");
+			string entry = i + "=" + (tutorialDone[i] ? "1" : "0");
 			if (tut == string.Empty) {
-				tut += hyp;
+				tut += entry;
 			}
 			else {
-				tut += ";" + hyp;
+				tut += ";" + entry;
 			}
 		}
 		PlayerPrefs.SetString("tutorialDone", tut);
 		
 		string pop = string.Empty;
 		foreach (string i in popupDone.Keys) {
-			string hyp = i + "=" + (popupDone[i] ? "1" : "0");
+			string entry = i + "=" + (popupDone[i] ? "1" : "0");
 			if (pop == string.Empty) {
-				pop += hyp;
+				pop += entry;
 			}
 			else {
-				pop += ";" + hyp;
+				pop += ";" + entry;
 			}
 		}
 		PlayerPrefs.SetString("popupDone", pop);
 		
 		string ip = string.Empty;
 		foreach (SlotEnum i in bunkerItems.Keys) {
-			string hyp = i.ToString() + "=" + bunkerItems[i];
+			string entry = i.ToString() + "=" + bunkerItems[i];
 			if (ip == string.Empty) {
-				ip += hyp;
+				ip += entry;
 			}
 			else {
-				ip += ";" + hyp;
+				ip += ";" + entry;
 			}
 		}
 		PlayerPrefs.SetString("bunkerItems", ip);
 		
 		// save level days
 		
-		string ali = string.Empty;
+		string savedDays = string.Empty;
 		
 		for(int i = 0; i < levelDays.Length; i ++) {
-			string hyp = i + "=" + levelDays[i];
-			if (ali == string.Empty) {
-				ali += hyp;
+			string entry = i + "=" + levelDays[i];
+			if (savedDays == string.Empty) {
+				savedDays += entry;
 			}
 			else {
-				ali += ";" + hyp;
+				savedDays += ";" + entry;
 			}
 		}
 		
-		PlayerPrefs.SetString("levelDays", ali);
+		PlayerPrefs.SetString("levelDays", savedDays);
 		
 		// save level finished
 		
-		string lali = string.Empty;
+		string savedFinished = string.Empty;
 		
 		for(int i = 0; i < levelFinished.Length; i ++) {
-			string hyp = i + "=" + (levelFinished[i] ? 1 : 0);
-			if (lali == string.Empty) {
-				lali += hyp;
+			string entry = i + "=" + (levelFinished[i] ? 1 : 0);
+			if (savedFinished == string.Empty) {
+				savedFinished += entry;
 			}
 			else {
-				lali += ";" + hyp;
+				savedFinished += ";" + entry;
 			}
 		}
 		
-		PlayerPrefs.SetString("levelFinished", lali);
+		PlayerPrefs.SetString("levelFinished", savedFinished);
 		
 		// save level stars
 		
-		string als = string.Empty;
+		string savedStars = string.Empty;
 		
 		for(int i = 0; levelStars != null && i < levelStars.Length; i ++) {
 			string days = string.Empty;
@@ -962,18 +962,18 @@ public class PlayerInfo : MonoBehaviour {
 				days += levelStars[i][j];
 			}
 			
-			if(als == string.Empty) {
-				als += days;
+			if(savedStars == string.Empty) {
+				savedStars += days;
 			} else {
-				als += ";" + days;
+				savedStars += ";" + days;
 			}
 		}
 
-		PlayerPrefs.SetString("levelStars", als);
+		PlayerPrefs.SetString("levelStars", savedStars);
 
 		// save level retries
 		
-		string als2 = string.Empty;
+		string savedRetries = string.Empty;
 		
 		for(int i = 0; levelRetries != null && i < levelRetries.Length; i ++) {
 			string days = string.Empty;
@@ -985,14 +985,14 @@ public class PlayerInfo : MonoBehaviour {
 				days += levelRetries[i][j];
 			}
 			
-			if(als2 == string.Empty) {
-				als2 += days;
+			if(savedRetries == string.Empty) {
+				savedRetries += days;
 			} else {
-				als2 += ";" + days;
+				savedRetries += ";" + days;
 			}
 		}
 		
-		PlayerPrefs.SetString("levelRetries", als2);
+		PlayerPrefs.SetString("levelRetries", savedRetries);
 		
 		// save score
 		
@@ -1003,12 +1003,12 @@ public class PlayerInfo : MonoBehaviour {
 		// save survival bests
 		string bests = string.Empty;
 		foreach (string i in survivalBest.Keys) {
-			string hyp = i + "=" + survivalBest[i];
+			string entry = i + "=" + survivalBest[i];
 			if (bests == string.Empty) {
-				bests += hyp;
+				bests += entry;
 			}
 			else {
-				bests += ";" + hyp;
+				bests += ";" + entry;
 			}
 		}
 		PlayerPrefs.SetString("survivalBest", bests);
