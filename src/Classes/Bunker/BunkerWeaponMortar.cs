@@ -69,8 +69,8 @@ public class BunkerWeaponMortar : BunkerWeapon
     public void SpawnBullet(Vector3 position)
     {
         Vector3 floatingTarget = default(Vector3);
-        floatingTarget.x = position.x + UnityEngine.Random.Range((0f - dmgRadius) / 2f, dmgRadius / 2f);
-        floatingTarget.y = position.y + UnityEngine.Random.Range((0f - dmgRadius) / 2f, dmgRadius / 2f);
+        floatingTarget.x = position.x + UnityEngine.Random.Range(-dmgRadius / 2f, dmgRadius / 2f);
+        floatingTarget.y = position.y + UnityEngine.Random.Range(-dmgRadius / 2f, dmgRadius / 2f);
         floatingTarget.z = position.z;
         bulletTarget = position;
         Bullet bullet = bullets.Obtain();

@@ -46,20 +46,19 @@ public class ArtilleryTutorial : BaseTutorial
 		if (tutButton.gun == null)
 		{
 			buttonWasNull = true;
-			GameObject gameObject = UnitFactory.CreateWeaponFromPrefab(WeaponPrefabs.Get("flame_gun"), bunkerSM);
-			Gun component = gameObject.GetComponent<Gun>();
-			component.SetItemParams(ItemInfo.GetById("flame_gun"));
-			gameObject.transform.parent = bunker.artilleryLeft.transform;
-			gameObject.transform.position = bunker.artilleryLeft.transform.position;
-			gameObject.transform.Translate(0f, -15f, 0f);
-			component.bunkerBase = bunker.artilleryLeftRotBase;
-			PackedSprite[] componentsInChildren = gameObject.GetComponentsInChildren<PackedSprite>();
-			foreach (PackedSprite packedSprite in componentsInChildren)
+			GameObject gunObject = UnitFactory.CreateWeaponFromPrefab(WeaponPrefabs.Get("flame_gun"), bunkerSM);
+			Gun gun = gunObject.GetComponent<Gun>();
+			gun.SetItemParams(ItemInfo.GetById("flame_gun"));
+			gunObject.transform.parent = bunker.artilleryLeft.transform;
+			gunObject.transform.position = bunker.artilleryLeft.transform.position;
+			gunObject.transform.Translate(0f, -15f, 0f);
+			gun.bunkerBase = bunker.artilleryLeftRotBase;
+			foreach (PackedSprite packedSprite in gunObject.GetComponentsInChildren<PackedSprite>())
 			{
 				bunkerSM.AddSprite(packedSprite);
 				packedSprite.SetDrawLayer(500);
 			}
-			tutButton.gun = component;
+			tutButton.gun = gun;
 			tutButton.crosshair = tutButton.gun.crosshair;
 			tutButton.gun.slot = SlotEnum.ARTILLERY_L;
 			Func.SetLayerRecursively(tutButton.gun.transform, LAYER_TUTORIAL);
@@ -88,39 +87,39 @@ public class ArtilleryTutorial : BaseTutorial
 		DestroyUnit(grp5);
 		DestroyUnit(grp6);
 		grp1 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 2, 0f);
-		grp1.SetPosition(0f, (0f - ScreenInfo.Height) / 4.3f);
+		grp1.SetPosition(0f, -ScreenInfo.Height / 4.3f);
 		grp1.SetActive(true);
 		grp1.SetMoveVector(Vector3.down);
 		grp2 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 3, 0f);
-		grp2.SetPosition((0f - ScreenInfo.Width) / 18f, (0f - ScreenInfo.Height) / 5f);
+		grp2.SetPosition(-ScreenInfo.Width / 18f, -ScreenInfo.Height / 5f);
 		grp2.SetActive(true);
 		grp2.SetMoveVector(Vector3.down);
 		grp3 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 2, 0f);
-		grp3.SetPosition((0f - ScreenInfo.Width) / 12f, (0f - ScreenInfo.Height) / 4.5f);
+		grp3.SetPosition(-ScreenInfo.Width / 12f, -ScreenInfo.Height / 4.5f);
 		grp3.SetActive(true);
 		grp3.SetMoveVector(Vector3.down);
 		grp4 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 3, 0f);
-		grp4.SetPosition((0f - ScreenInfo.Width) / 8f, (0f - ScreenInfo.Height) / 4f);
+		grp4.SetPosition(-ScreenInfo.Width / 8f, -ScreenInfo.Height / 4f);
 		grp4.SetActive(true);
 		grp4.SetMoveVector(Vector3.down);
 		grp5 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 2, 0f);
-		grp5.SetPosition((0f - ScreenInfo.Width) / 5f, (0f - ScreenInfo.Height) / 6f);
+		grp5.SetPosition(-ScreenInfo.Width / 5f, -ScreenInfo.Height / 6f);
 		grp5.SetActive(true);
 		grp5.SetMoveVector(Vector3.down);
 		grp6 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 4, 0f);
-		grp6.SetPosition((0f - ScreenInfo.Width) / 13f, (0f - ScreenInfo.Height) / 5.8f);
+		grp6.SetPosition(-ScreenInfo.Width / 13f, -ScreenInfo.Height / 5.8f);
 		grp6.SetActive(true);
 		grp6.SetMoveVector(Vector3.down);
 		Vector3 position = finger.transform.position;
 		position.x = ScreenInfo.Width / 3f;
-		position.y = (0f - ScreenInfo.Height) / 3f;
+		position.y = -ScreenInfo.Height / 3f;
 		finger.transform.position = position;
 		position = tutButton.transform.position;
 		chain = new TweenChain();
 		chain.appendDelay(0.7f);
 		chain.append(SMUtils.alphaTo(finger, 0.4f, 1f));
 		chain.append(Go.to(finger.transform, 0.5f, new TweenConfig().position(position, false).setEaseType(EaseType.CubicOut)));
-		chain.append(Go.to(finger.transform, 0.3f, new TweenConfig().scale(0.6f, false).position(new Vector3(0f, (0f - ScreenInfo.Height) / 30f, 0f), true)));
+		chain.append(Go.to(finger.transform, 0.3f, new TweenConfig().scale(0.6f, false).position(new Vector3(0f, -ScreenInfo.Height / 30f, 0f), true)));
 		chain.append(DummyTween(delegate
 		{
 			if (!exiting)
@@ -130,7 +129,7 @@ public class ArtilleryTutorial : BaseTutorial
 			}
 		}));
 		chain.append(Go.to(finger.transform, 0.3f, new TweenConfig().scale(1f, false)));
-		chain.append(Go.to(finger.transform, 1f, new TweenConfig().position(new Vector3(ScreenInfo.Width / 3f, (0f - ScreenInfo.Height) / 3f, 1f), false).setEaseType(EaseType.CubicOut)));
+		chain.append(Go.to(finger.transform, 1f, new TweenConfig().position(new Vector3(ScreenInfo.Width / 3f, -ScreenInfo.Height / 3f, 1f), false).setEaseType(EaseType.CubicOut)));
 		chain.append(SMUtils.alphaTo(finger, 2.3f, 0f));
 		chain.play();
 		shouldRestart = false;
@@ -173,22 +172,21 @@ public class ArtilleryTutorial : BaseTutorial
 		DestroyUnit(grp6);
 		((FlameGun)tutButton.gun).StopShoot();
 		((FlameGun)tutButton.gun).StopSound();
-		PackedSprite component = tutButton.gun.GetComponent<PackedSprite>();
-		component.manager.RemoveSprite(component);
-		PackedSprite[] componentsInChildren = tutButton.gun.GetComponentsInChildren<PackedSprite>();
-		foreach (PackedSprite packedSprite in componentsInChildren)
+		PackedSprite sprite = tutButton.gun.GetComponent<PackedSprite>();
+		sprite.manager.RemoveSprite(sprite);
+		foreach (PackedSprite packedSprite in tutButton.gun.GetComponentsInChildren<PackedSprite>())
 		{
 			if (packedSprite.manager != null)
 			{
 				packedSprite.manager.RemoveSprite(packedSprite);
 			}
 		}
-		tutButton.gun.gameObject.SetActiveRecursively(state: false);
+		tutButton.gun.gameObject.SetActiveRecursively(false);
 		UnityEngine.Object.Destroy(tutButton.gun.gameObject);
 		tutButton.gun = null;
 		if (buttonWasNull)
 		{
-			tutButton.gameObject.SetActiveRecursively(state: false);
+			tutButton.gameObject.SetActiveRecursively(false);
 		}
 	}
 }

@@ -52,25 +52,23 @@ public abstract class BaseTutorial
 			gameHudSM = TutorialObjects.GameHudSM;
 		}
 		groupMembers = new Dictionary<int, List<BaseUnit>>();
-		UnitFactory.BunkerSM.gameObject.SetActiveRecursively(state: false);
-		UnitFactory.UnitsSM.gameObject.SetActiveRecursively(state: false);
-		UnitFactory.GameHudSM.gameObject.SetActiveRecursively(state: false);
-		unitsSM.gameObject.SetActiveRecursively(state: true);
-		bunkerSM.gameObject.SetActiveRecursively(state: true);
-		gameHudSM.gameObject.SetActiveRecursively(state: true);
+		UnitFactory.BunkerSM.gameObject.SetActiveRecursively(false);
+		UnitFactory.UnitsSM.gameObject.SetActiveRecursively(false);
+		UnitFactory.GameHudSM.gameObject.SetActiveRecursively(false);
+		unitsSM.gameObject.SetActiveRecursively(true);
+		bunkerSM.gameObject.SetActiveRecursively(true);
+		gameHudSM.gameObject.SetActiveRecursively(true);
 		background = GameManager.Background;
 		background.layer = LAYER_TUTORIAL;
 		crosshair1 = TutorialObjects.Crosshair1;
 		crosshair2 = TutorialObjects.Crosshair2;
 		finger = TutorialObjects.Finger;
 		bunker = Bunker.GetInstance();
-		Transform[] guns = bunker.guns;
-		foreach (Transform go in guns)
+		foreach (Transform gun in bunker.guns)
 		{
-			Func.SetLayerRecursively(go, LAYER_TUTORIAL);
+			Func.SetLayerRecursively(gun, LAYER_TUTORIAL);
 		}
-		ButtonToSwipe[] specialWeapons = bunker.specialWeapons;
-		foreach (ButtonToSwipe buttonToSwipe in specialWeapons)
+		foreach (ButtonToSwipe buttonToSwipe in bunker.specialWeapons)
 		{
 			if (buttonToSwipe != null)
 			{
@@ -126,13 +124,11 @@ public abstract class BaseTutorial
 		Go.killAllTweensWithTarget(finger);
 		SMUtils.setAlpha(finger, 0f);
 		background.layer = LAYER_NORMAL;
-		Transform[] guns = bunker.guns;
-		foreach (Transform go in guns)
+		foreach (Transform gun in bunker.guns)
 		{
-			Func.SetLayerRecursively(go, LAYER_NORMAL);
+			Func.SetLayerRecursively(gun, LAYER_NORMAL);
 		}
-		ButtonToSwipe[] specialWeapons = bunker.specialWeapons;
-		foreach (ButtonToSwipe buttonToSwipe in specialWeapons)
+		foreach (ButtonToSwipe buttonToSwipe in bunker.specialWeapons)
 		{
 			if (buttonToSwipe != null)
 			{
@@ -143,12 +139,12 @@ public abstract class BaseTutorial
 				}
 			}
 		}
-		UnitFactory.BunkerSM.gameObject.SetActiveRecursively(state: true);
-		UnitFactory.UnitsSM.gameObject.SetActiveRecursively(state: true);
-		UnitFactory.GameHudSM.gameObject.SetActiveRecursively(state: true);
-		unitsSM.gameObject.SetActiveRecursively(state: false);
-		bunkerSM.gameObject.SetActiveRecursively(state: false);
-		gameHudSM.gameObject.SetActiveRecursively(state: false);
+		UnitFactory.BunkerSM.gameObject.SetActiveRecursively(true);
+		UnitFactory.UnitsSM.gameObject.SetActiveRecursively(true);
+		UnitFactory.GameHudSM.gameObject.SetActiveRecursively(true);
+		unitsSM.gameObject.SetActiveRecursively(false);
+		bunkerSM.gameObject.SetActiveRecursively(false);
+		gameHudSM.gameObject.SetActiveRecursively(false);
 	}
 
 	public virtual BaseUnit SpawnUnit(UnitNameEnum type, string medal, Vector3 position, int groupCount)

@@ -38,8 +38,7 @@ public class GrenadeTutorial : BaseTutorial
 	public override void Start()
 	{
 		animTime = 18f;
-		ButtonToSwipe[] specialWeapons = bunker.specialWeapons;
-		foreach (ButtonToSwipe buttonToSwipe in specialWeapons)
+		foreach (ButtonToSwipe buttonToSwipe in bunker.specialWeapons)
 		{
 			if (buttonToSwipe != null && buttonToSwipe.sprite != null)
 			{
@@ -49,19 +48,19 @@ public class GrenadeTutorial : BaseTutorial
 		}
 		if (button == null)
 		{
-			GameObject gameObject = UnitFactory.CreateSpecialWeaponFromPrefab(WeaponPrefabs.Get("grenade"));
-			gameObject.transform.parent = bunker.specialWeapons[0].transform;
-			gameObject.transform.position = bunker.specialWeapons[0].transform.position;
-			BunkerWeapon component = gameObject.GetComponent<BunkerWeapon>();
-			component.SetSlot(SlotEnum.SPECIAL_WEAPON_L);
-			bunker.specialWeapons[0].weapon = component;
-			bunker.specialWeapons[0].sprite = gameObject.GetComponent<PackedSprite>();
-			bunker.specialWeapons[0].overlay = Func.FindChild(gameObject, "Overlay").GetComponent<PackedSprite>();
-			float num = 120f;
-			component.dmgRadius = 60f;
-			component.damageInfantry = 300;
-			bunker.specialWeapons[0].crosshair.inner.SetSize(num, num);
-			bunker.specialWeapons[0].crosshair.outer.SetSize(num, num);
+			GameObject weaponObject = UnitFactory.CreateSpecialWeaponFromPrefab(WeaponPrefabs.Get("grenade"));
+			weaponObject.transform.parent = bunker.specialWeapons[0].transform;
+			weaponObject.transform.position = bunker.specialWeapons[0].transform.position;
+			BunkerWeapon weapon = weaponObject.GetComponent<BunkerWeapon>();
+			weapon.SetSlot(SlotEnum.SPECIAL_WEAPON_L);
+			bunker.specialWeapons[0].weapon = weapon;
+			bunker.specialWeapons[0].sprite = weaponObject.GetComponent<PackedSprite>();
+			bunker.specialWeapons[0].overlay = Func.FindChild(weaponObject, "Overlay").GetComponent<PackedSprite>();
+			float crosshairSize = 120f;
+			weapon.dmgRadius = 60f;
+			weapon.damageInfantry = 300;
+			bunker.specialWeapons[0].crosshair.inner.SetSize(crosshairSize, crosshairSize);
+			bunker.specialWeapons[0].crosshair.outer.SetSize(crosshairSize, crosshairSize);
 			buttonWasNull = true;
 			button = bunker.specialWeapons[0];
 			Func.SetLayerRecursively(button.transform, LAYER_TUTORIAL);
@@ -99,23 +98,23 @@ public class GrenadeTutorial : BaseTutorial
 		grp2.SetActive(true);
 		grp2.SetMoveVector(Vector3.down);
 		grp3 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 2, 0f);
-		grp3.SetPosition((0f - ScreenInfo.Width) / 22f, ScreenInfo.Height / 4f);
+		grp3.SetPosition(-ScreenInfo.Width / 22f, ScreenInfo.Height / 4f);
 		grp3.SetActive(true);
 		grp3.SetMoveVector(Vector3.down);
 		grp4 = (UnitGroup)SpawnUnit(UnitNameEnum.SOLDIER_1, "none", new Vector3(0f, 200f, 0f), 2, 0f);
-		grp4.SetPosition((0f - ScreenInfo.Width) / 18f, ScreenInfo.Height / 4f);
+		grp4.SetPosition(-ScreenInfo.Width / 18f, ScreenInfo.Height / 4f);
 		grp4.SetActive(true);
 		grp4.SetMoveVector(Vector3.down);
 		Vector3 position = finger.transform.position;
-		position.x = (0f - ScreenInfo.Width) / 3f;
-		position.y = (0f - ScreenInfo.Height) / 3f;
+		position.x = -ScreenInfo.Width / 3f;
+		position.y = -ScreenInfo.Height / 3f;
 		finger.transform.position = position;
 		position = button.transform.position;
 		chain = new TweenChain();
 		chain.appendDelay(0.7f);
 		chain.append(SMUtils.alphaTo(finger, 0.4f, 1f));
 		chain.append(Go.to(finger.transform, 0.5f, new TweenConfig().position(position, false).setEaseType(EaseType.CubicOut)));
-		chain.append(Go.to(finger.transform, 0.3f, new TweenConfig().scale(0.6f, false).position(new Vector3(0f, (0f - ScreenInfo.Height) / 30f, 0f), true)));
+		chain.append(Go.to(finger.transform, 0.3f, new TweenConfig().scale(0.6f, false).position(new Vector3(0f, -ScreenInfo.Height / 30f, 0f), true)));
 		chain.append(DummyTween(delegate
 		{
 			if (!exiting)
@@ -134,7 +133,7 @@ public class GrenadeTutorial : BaseTutorial
 			}
 		}));
 		chain.append(Go.to(finger.transform, 0.3f, new TweenConfig().scale(1f, false)));
-		chain.append(Go.to(finger.transform, 0.5f, new TweenConfig().position(new Vector3(ScreenInfo.Width / 3f, (0f - ScreenInfo.Height) / 3f, 1f), false).setEaseType(EaseType.CubicOut)));
+		chain.append(Go.to(finger.transform, 0.5f, new TweenConfig().position(new Vector3(ScreenInfo.Width / 3f, -ScreenInfo.Height / 3f, 1f), false).setEaseType(EaseType.CubicOut)));
 		chain.append(SMUtils.alphaTo(finger, 0.3f, 0f));
 		chain.play();
 		shouldRestart = false;
@@ -183,7 +182,7 @@ public class GrenadeTutorial : BaseTutorial
 		if (buttonWasNull)
 		{
 			button.Pause();
-			button.gameObject.SetActiveRecursively(state: false);
+			button.gameObject.SetActiveRecursively(false);
 		}
 	}
 }

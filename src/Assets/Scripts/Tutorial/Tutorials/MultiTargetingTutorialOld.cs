@@ -17,7 +17,7 @@ public class MultiTargetingTutorialOld : BaseTutorial {
 
     prevTarget1 = crosshair1.gun.target;
     prevTarget2 = crosshair2.gun.target;
-    origDamage = (int)crosshair2.gun.damageInfantry;
+    origDamage = crosshair2.gun.damageInfantry;
     origFreq = crosshair2.gun.shotFreq;
   }
 
