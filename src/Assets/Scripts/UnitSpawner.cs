@@ -136,59 +136,59 @@ public class UnitSpawner
 			return null;
 		}
 
-		BaseUnit temp;
+		BaseUnit unit;
 
 		// init proper unit type
 		if(BaseUnit.IsSpawnedInGroups(type)) {
-			UnitGroup tempGroup = (UnitGroup)UnitCache.GetElement(UnitNameEnum.UNIT_GROUP, spriteManager, forceNew);
-			tempGroup.isGroup = true;
+			UnitGroup group = (UnitGroup)UnitCache.GetElement(UnitNameEnum.UNIT_GROUP, spriteManager, forceNew);
+			group.isGroup = true;
 
-			tempGroup.Init(type, groupCount, startAngle, spriteManager, forceNew);
+			group.Init(type, groupCount, startAngle, spriteManager, forceNew);
 
-			for (int j = 0; j < tempGroup.members.Count; j++) {
-				Transform memberTransform = tempGroup.members[j].transform;
-				memberTransform.parent = tempGroup.transform;
-				tempGroup.members[j].sprite.DoAnim("Move");
+			for (int j = 0; j < group.members.Count; j++) {
+				Transform memberTransform = group.members[j].transform;
+				memberTransform.parent = group.transform;
+				group.members[j].sprite.DoAnim("Move");
 			}
 
-			temp = tempGroup;
+			unit = group;
 		} else {
-			temp = UnitCache.GetElement(type, spriteManager, forceNew);
+			unit = UnitCache.GetElement(type, spriteManager, forceNew);
 		}
 
-		temp.isSpawning = true;
+		unit.isSpawning = true;
 
 		if (medal != null) {
 			switch(medal) {
 			case "gold":
-				temp.GoldMedalChance = 100;
+				unit.GoldMedalChance = 100;
 				break;
 			case "silver":
-				temp.SilverMedalChance = 100;
+				unit.SilverMedalChance = 100;
 				break;
 			case "bronze":
-				temp.BronzeMedalChance = 100;
+				unit.BronzeMedalChance = 100;
 				break;
 			case "none":
-				temp.GoldMedalChance = 0;
-				temp.SilverMedalChance = 0;
-				temp.BronzeMedalChance = 0;
+				unit.GoldMedalChance = 0;
+				unit.SilverMedalChance = 0;
+				unit.BronzeMedalChance = 0;
 				break;
 			}
 		}
 
 		// give position
 		if(position.x > POSITION_NULL_VALUE) {
-			Vector3 moveToPos = temp.transform.position;
+			Vector3 moveToPos = unit.transform.position;
 			moveToPos.x = position.x - moveToPos.x;
 			moveToPos.y = position.y - moveToPos.y;
 			moveToPos.z = UNIT_Z - moveToPos.z;
 
-			temp.transform.Translate(moveToPos);
+			unit.transform.Translate(moveToPos);
 		}
 		// find good spawn spot for vehicles
 		// find another spot if too close to previously chosen spot
-		else if(temp.prototype.type == UnitTypeEnum.Vehicle && !BaseUnit.IsSpawnedInGroups(type)) {
+		else if(unit.prototype.type == UnitTypeEnum.Vehicle && !BaseUnit.IsSpawnedInGroups(type)) {
 
 			int spawnArea = Random.Range(0, spawnAreas);
 			int prevSpawn = prevSpawnAreas.Count > 0 ? prevSpawnAreas[prevSpawnAreas.Count-1] : -999;
@@ -203,17 +203,17 @@ public class UnitSpawner
 
 			// find random x position based on spawn point
 			float newXPos = -ScreenInfo.Width/2f + (spawnArea+0.5f)*ScreenInfo.Width/spawnAreas;
-			Vector3 currPos = temp.transform.position;
+			Vector3 currPos = unit.transform.position;
 			currPos.x = newXPos;
-			temp.transform.position = currPos;
+			unit.transform.position = currPos;
 		}
 
 
-		temp.id = Random.Range(1, 9999999);
-		temp.isSpawning = false;
-		temp.transform.parent = unitParent;
+		unit.id = Random.Range(1, 9999999);
+		unit.isSpawning = false;
+		unit.transform.parent = unitParent;
 
-		return temp;
+		return unit;
 	}
 
 	public void Pause() 

@@ -332,8 +332,8 @@ public class BaseUnit : MonoBehaviour {
 	protected virtual void Update() {
 		if(paused) {
 			if(dead && parent != null) {
-				UnitGroup argh = parent as UnitGroup;
-				if(!argh.members.Contains(this)) {
+				UnitGroup group = parent as UnitGroup;
+				if(!group.members.Contains(this)) {
 					Unpause();
 				}
 			}
@@ -464,8 +464,8 @@ public class BaseUnit : MonoBehaviour {
 				if(gun != null && (gun.Item.slot == SlotTypeEnum.SPECIAL_WEAPON || gun.ItemId == "tank_gun")) {
 					hitsToNextRicochet--;
 					if(hitsToNextRicochet <= 0) {
-						int nn = Random.Range(1,4);
-						SoundManager.PlaySound("ricochet"+nn, UnityEngine.Random.Range(0.8f, 1.2f));
+						int variant = Random.Range(1,4);
+						SoundManager.PlaySound("ricochet"+variant, UnityEngine.Random.Range(0.8f, 1.2f));
 						hitsToNextRicochet = Random.Range(3, 6);
 						if(gun.ItemId == "anti_vehicle_gun" || gun.ItemId == "tank_gun") {
 							hitsToNextRicochet = 0;
@@ -595,9 +595,9 @@ public class BaseUnit : MonoBehaviour {
 		deathAnimIn = 0.01f;
 
 		if(parent != null) {
-			UnitGroup argh = parent as UnitGroup;
-			if(argh != null) {
-				argh.RemoveMember(this);
+			UnitGroup group = parent as UnitGroup;
+			if(group != null) {
+				group.RemoveMember(this);
 			}
 		}
 
@@ -719,7 +719,7 @@ public class BaseUnit : MonoBehaviour {
 		}
 
 		if(isGroup) {
-			UnitGroup g = (UnitGroup)(this as UnitGroup);
+			UnitGroup g = this as UnitGroup;
 			for(int i=0;i<g.members.Count; i++) {
 				g.members[i].Pause();
 			}
@@ -768,7 +768,7 @@ public class BaseUnit : MonoBehaviour {
 		}
 
 		if(isGroup) {
-			UnitGroup g = (UnitGroup)(this as UnitGroup);
+			UnitGroup g = this as UnitGroup;
 			for(int i=0;i<g.members.Count; i++) {
 				g.members[i].Unpause();
 			}
@@ -913,7 +913,7 @@ public class BaseUnit : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Resets the game!!! internal state for current element
+	/// Resets the internal state for current element
 	/// </summary>
 	public virtual void Reset() {
 		if(sprite == null) {

@@ -19,11 +19,11 @@ public class RotatingGunUnit : BaseUnit {
 	}
 
 	protected void UpdateRotation() {
-		Vector3 xyz = target.position - gun.transform.position;
-		xyz.z = 0;
-		xyz.Normalize();
+		Vector3 direction = target.position - gun.transform.position;
+		direction.z = 0;
+		direction.Normalize();
 
-		targetAngle = Vector3.Angle(Vector3.down, xyz);
+		targetAngle = Vector3.Angle(Vector3.down, direction);
 		if(transform.position.x < target.position.x) {
 			targetAngle = -targetAngle;
 		}

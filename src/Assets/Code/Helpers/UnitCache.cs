@@ -102,9 +102,9 @@ public class UnitCache {
 		bool cacheHasType = cache.ContainsKey(type);
 
 		if(cacheHasType && !forceNew) {
-			int worst = 0;
+			int tries = 0;
 			while(res == null || res.enabled) {
-				if(worst >= ((BaseUnit[])cache[type]).Length) { // no more place in cache for this type
+				if(tries >= ((BaseUnit[])cache[type]).Length) { // no more place in cache for this type
 					res = UnitFactory.CreateElement(type, spriteManager);
 					res.SetActive(true);
 					res.Reset();
@@ -117,7 +117,7 @@ public class UnitCache {
 					cacheInd[type] = (ind + 1) % ((BaseUnit[])cache[type]).Length;
 					res = ((BaseUnit[])cache[type])[ind];
 				}
-				worst++;
+				tries++;
 			}
 		} else { // dont have such element in cache
 			res = UnitFactory.CreateElement(type, spriteManager);
@@ -139,23 +139,11 @@ public class UnitCache {
 	/// </summary>
 	private class ElementComparer : IEqualityComparer {
 		public int GetHashCode(object obj) {
-			int res;
-
-			UnitNameEnum tp = (UnitNameEnum)(int)obj;
-			res = tp.GetHashCode();
-
-			return res;
+			return ((UnitNameEnum)obj).GetHashCode();
 		}
 
 		public new bool Equals(object x, object y) {
-			bool res = false;
-
-			UnitNameEnum tp1 = (UnitNameEnum)(int)x;
-			UnitNameEnum tp2 = (UnitNameEnum)(int)y;
-
-			res = tp1 == tp2;
-
-			return res;
+			return (UnitNameEnum)x == (UnitNameEnum)y;
 		}
 	}
 }

@@ -188,9 +188,7 @@ public class Bullet : MonoBehaviour, Poolable
 		{
 			if (possibleTargets[i].tag == "Enemy")
 			{
-				bool flag = false;
-				flag = Vector3.Distance(transform.position, possibleTargets[i].position) <= hitArea.radius;
-				if (flag)
+				if (Vector3.Distance(transform.position, possibleTargets[i].position) <= hitArea.radius)
 				{
 					BaseUnit enemy = possibleTargets[i].GetComponent<BaseUnit>();
 					if (enemy.parent == null)

@@ -347,18 +347,18 @@ public class Bunker : MonoBehaviour
 			{
 				prefab = WeaponPrefabs.Get(sh.id);
 			}
-			GameObject gsh = UnitFactory.CreateWeaponFromPrefab(prefab);
-			gsh.transform.parent = artilleryLeft.transform;
-			gsh.transform.position = artilleryLeft.transform.position;
-			gsh.transform.Translate(0, -15, 0);
-			gsh.GetComponent<Gun>().bunkerBase = artilleryLeftRotBase;
+			GameObject gunObject = UnitFactory.CreateWeaponFromPrefab(prefab);
+			gunObject.transform.parent = artilleryLeft.transform;
+			gunObject.transform.position = artilleryLeft.transform.position;
+			gunObject.transform.Translate(0, -15, 0);
+			gunObject.GetComponent<Gun>().bunkerBase = artilleryLeftRotBase;
 			
-			foreach (PackedSprite p in gsh.GetComponentsInChildren<PackedSprite>())
+			foreach (PackedSprite p in gunObject.GetComponentsInChildren<PackedSprite>())
 			{
 				UnitFactory.BunkerSM.AddSprite(p);
 			}
 
-			artilleryLeft.gun = gsh.GetComponent<Gun>();
+			artilleryLeft.gun = gunObject.GetComponent<Gun>();
 			artilleryLeft.crosshair = artilleryLeft.gun.crosshair;
 			artilleryLeft.gun.slot = SlotEnum.ARTILLERY_L;
 			artilleryLeft.gun.SetItemParams(sh);
@@ -380,18 +380,18 @@ public class Bunker : MonoBehaviour
 			{
 				prefab = WeaponPrefabs.Get(sh.id);
 			}
-			GameObject gsh = UnitFactory.CreateWeaponFromPrefab(prefab);
-			gsh.transform.parent = artilleryRight.transform;
-			gsh.transform.position = artilleryRight.transform.position;
-			gsh.transform.Translate(0, -15, 0);
-			gsh.GetComponent<Gun>().bunkerBase = artilleryRightRotBase;
+			GameObject gunObject = UnitFactory.CreateWeaponFromPrefab(prefab);
+			gunObject.transform.parent = artilleryRight.transform;
+			gunObject.transform.position = artilleryRight.transform.position;
+			gunObject.transform.Translate(0, -15, 0);
+			gunObject.GetComponent<Gun>().bunkerBase = artilleryRightRotBase;
 			
-			foreach (PackedSprite p in gsh.GetComponentsInChildren<PackedSprite>())
+			foreach (PackedSprite p in gunObject.GetComponentsInChildren<PackedSprite>())
 			{
 				UnitFactory.BunkerSM.AddSprite(p);
 			}
 
-			artilleryRight.gun = gsh.GetComponent<Gun>();
+			artilleryRight.gun = gunObject.GetComponent<Gun>();
 			artilleryRight.crosshair = artilleryRight.gun.crosshair;
 			artilleryRight.gun.slot = SlotEnum.ARTILLERY_R;
 			artilleryRight.gun.SetItemParams(sh);
@@ -466,17 +466,17 @@ public class Bunker : MonoBehaviour
 		}
 		
 		//Bunker mods
-		int support_lvl = PlayerInfo.GetItemLevel("bunker_support", SlotEnum.BUNKER_MOD);
-		if (support_lvl > -1)
+		int modLevel = PlayerInfo.GetItemLevel("bunker_support", SlotEnum.BUNKER_MOD);
+		if (modLevel > -1)
 		{
-			float additionalVal = ItemInfo.GetById("bunker_support").ValueAtLevel(support_lvl);
+			float additionalVal = ItemInfo.GetById("bunker_support").ValueAtLevel(modLevel);
 			additionalLife = additionalVal;
 			SetLife(maxLife);
 		}
-		support_lvl = PlayerInfo.GetItemLevel("bunker_walls", SlotEnum.BUNKER_MOD);
-		if (support_lvl > -1)
+		modLevel = PlayerInfo.GetItemLevel("bunker_walls", SlotEnum.BUNKER_MOD);
+		if (modLevel > -1)
 		{
-			float additionalVal = ItemInfo.GetById("bunker_walls").ValueAtLevel(support_lvl);
+			float additionalVal = ItemInfo.GetById("bunker_walls").ValueAtLevel(modLevel);
 			damageResistance = additionalVal / 100f;
 		}
 	}

@@ -43,28 +43,28 @@ public class PauseState : FSMState<StateManager> {
         }
         soundButton.PauseAnim();
 
-        Transform nl = null;
-        Transform nd = null;
+        Transform nextLevel = null;
+        Transform nextDay = null;
         GameObject tmpObj = GameObject.Find("NextLevel");
         if(tmpObj != null) {
-            nl = tmpObj.transform;
+            nextLevel = tmpObj.transform;
         }
         tmpObj = GameObject.Find("NextDay");
         if(tmpObj != null) {
-            nd = tmpObj.transform;
+            nextDay = tmpObj.transform;
         }
 
-        if(nl != null && nd != null && (!PlayerInfo.IsSurvival)) {
-            elements = new Transform[] {resume.transform, restart.transform, exit.transform, levelDay.transform, nl, nd, soundButton.transform};
+        if(nextLevel != null && nextDay != null && (!PlayerInfo.IsSurvival)) {
+            elements = new Transform[] {resume.transform, restart.transform, exit.transform, levelDay.transform, nextLevel, nextDay, soundButton.transform};
         } else {
             elements = new Transform[] {resume.transform, restart.transform, exit.transform, levelDay.transform, soundButton.transform};
         }
 
         if(!positionsFixed) {
-            foreach(Transform t1 in elements) {
-				Vector3 _tmp = t1.position;
-                _tmp.x = 1000 + (_tmp.x - 1000) * ScreenInfo.WidthFactor;
-                t1.position = _tmp;
+            foreach(Transform element in elements) {
+				Vector3 pos = element.position;
+                pos.x = 1000 + (pos.x - 1000) * ScreenInfo.WidthFactor;
+                element.position = pos;
             }
             positionsFixed = true;
         }
@@ -72,26 +72,26 @@ public class PauseState : FSMState<StateManager> {
         int index = 0;
         float delay = 0.1f;
         foreach(Transform el in elements) {
-			Vector3 _tmp = el.position;
-            _tmp.x = 0f;
+			Vector3 pos = el.position;
+            pos.x = 0f;
             if(el == levelDay.transform) {
-                _tmp.x = -ScreenInfo.Width / 3f;
+                pos.x = -ScreenInfo.Width / 3f;
             } else if(el == soundButton.transform) {
-                _tmp.x = ScreenInfo.Width / 2.5f;
-            } else if(el == nl) {
-                _tmp.x = -ScreenInfo.Width / 4f;
-            } else if(el == nd) {
-                _tmp.x = ScreenInfo.Width / 4f;
+                pos.x = ScreenInfo.Width / 2.5f;
+            } else if(el == nextLevel) {
+                pos.x = -ScreenInfo.Width / 4f;
+            } else if(el == nextDay) {
+                pos.x = ScreenInfo.Width / 4f;
             }
 
             if(index != elements.Length - 1) {
                 Go.to(el, 0.3f + index * delay, new TweenConfig()
-                .position(_tmp, false)
+                .position(pos, false)
                 .setEaseType(EaseType.BackOut)
                 );
             } else {
                 Go.to(el, 0.3f + index * delay, new TweenConfig()
-                .position(_tmp, false)
+                .position(pos, false)
                 .setEaseType(EaseType.BackOut)
                 .onComplete(delegate(AbstractTween tween) {
                     inputLocked = false;
@@ -185,8 +185,8 @@ public class PauseState : FSMState<StateManager> {
     }
 
     public void ToggleSound() {
-        UVAnimation crAnim = soundButton.GetCurAnim();
-        if(crAnim == null || crAnim.name == "on") {
+        UVAnimation currentAnim = soundButton.GetCurAnim();
+        if(currentAnim == null || currentAnim.name == "on") {
             soundButton.PlayAnim("off");
             PlayerInfo.SoundEnabled = false;
         } else {
