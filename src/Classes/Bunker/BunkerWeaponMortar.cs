@@ -14,7 +14,7 @@ public class BunkerWeaponMortar : BunkerWeapon
     protected override void Start()
     {
         base.Start();
-        bunkerBase = base.transform.parent;
+        bunkerBase = transform.parent;
     }
 
     protected override void Update()
@@ -40,7 +40,7 @@ public class BunkerWeaponMortar : BunkerWeapon
         bullets = new ManagedSpritePool<Bullet>(5);
         bullets.SetSpriteManager(UnitFactory.BunkerSM);
         bullets.SetPrefab(bulletPrefab);
-        bullets.SetParent(base.transform);
+        bullets.SetParent(transform);
         bullets.Fill();
         foreach (Bullet bullet in bullets)
         {
@@ -81,7 +81,7 @@ public class BunkerWeaponMortar : BunkerWeapon
         float rot = Vector3.Angle(Vector3.up, direction);
         if (floatingTarget.x > bunkerBase.position.x)
         {
-            rot = 0f - rot;
+            rot = -rot;
         }
         bullet.transform.RotateAround(bunkerBase.position, Vector3.forward, rot);
         bullet.SetTarget(floatingTarget);

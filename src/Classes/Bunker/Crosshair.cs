@@ -52,7 +52,7 @@ public class Crosshair : MonoBehaviour
 
     private void Start()
     {
-        startScale = base.transform.localScale;
+        startScale = transform.localScale;
         outerCol = outer.color;
         innerCol = inner.color;
     }
@@ -67,17 +67,17 @@ public class Crosshair : MonoBehaviour
         {
             pos = target.position;
             pos.z = -5f;
-            base.transform.position = pos;
+            transform.position = pos;
             if (!target.gameObject.active || targetUnit.dead)
             {
                 ClearTarget();
             }
         }
-        base.transform.Rotate(Vector3.forward, 60f * Time.deltaTime);
+        transform.Rotate(Vector3.forward, 60f * Time.deltaTime);
         float t = animTime / targetingTime;
         if (isAnimatingScale)
         {
-            base.transform.localScale = startScale * Mathf.Lerp(startScaleFactor, targetScaleFactor, t);
+            transform.localScale = startScale * Mathf.Lerp(startScaleFactor, targetScaleFactor, t);
         }
         if (isAnimatingAlpha)
         {
@@ -93,7 +93,7 @@ public class Crosshair : MonoBehaviour
             innerCol.a = Mathf.Clamp(Mathf.Lerp(startAlphaI, targetAlphaI, t2), 0f, 1f);
             outer.SetColor(outerCol);
             inner.SetColor(innerCol);
-            base.transform.Rotate(Vector3.forward, 120f * Time.deltaTime);
+            transform.Rotate(Vector3.forward, 120f * Time.deltaTime);
         }
         if (animTime > targetingTime)
         {
@@ -120,14 +120,12 @@ public class Crosshair : MonoBehaviour
     public void ClearTarget()
     {
         animTime = 0f;
-        Crosshair crosshair = this;
-        Vector3 localScale = base.transform.localScale;
-        crosshair.startScaleFactor = localScale.x;
+        startScaleFactor = transform.localScale.x;
         targetScaleFactor = 2f;
         isAnimatingScale = true;
         startAlphaI = innerCol.a;
         startAlphaO = outerCol.a;
-        targetAlphaO = (targetAlphaI = 0f);
+        targetAlphaO = targetAlphaI = 0f;
         isAnimatingAlpha = true;
         if (CrosshairSetter.LastTarget != null && CrosshairSetter.LastTarget == target)
         {
@@ -143,7 +141,7 @@ public class Crosshair : MonoBehaviour
 
     public void SetTarget(Transform newTarget)
     {
-        base.transform.rotation = Quaternion.identity;
+        transform.rotation = Quaternion.identity;
         targetUnit = newTarget.GetComponent<BaseUnit>();
         if (targetUnit != null && targetUnit.parent != null)
         {
@@ -159,7 +157,7 @@ public class Crosshair : MonoBehaviour
         isAnimatingScale = true;
         startAlphaI = 0f;
         startAlphaO = 0f;
-        targetAlphaO = (targetAlphaI = 1f);
+        targetAlphaO = targetAlphaI = 1f;
         isAnimatingAlpha = true;
         target = newTarget;
         if (gun != null)
@@ -172,7 +170,7 @@ public class Crosshair : MonoBehaviour
     {
         isAnimatingAlpha = false;
         isAnimatingScale = false;
-        base.transform.localScale = Vector3.one;
+        transform.localScale = Vector3.one;
         outerCol.a = 1f;
         innerCol.a = 1f;
         outer.SetColor(outerCol);

@@ -59,7 +59,7 @@ public class CrosshairSetter : MonoBehaviour
 
     public void CheckAtPosition(Vector3 pos)
     {
-        base.transform.position = pos;
+        transform.position = pos;
         crsCollider.enabled = true;
         checkTime = 0f;
         possibleTargets.Clear();
@@ -83,7 +83,7 @@ public class CrosshairSetter : MonoBehaviour
         float buttonDist = 99999f;
         for (int i = 0; i < possibleTargets.Count; i++)
         {
-            Vector3 offset = possibleTargets[i].position - base.transform.position;
+            Vector3 offset = possibleTargets[i].position - transform.position;
             float sqrMagnitude = offset.sqrMagnitude;
             if (possibleTargets[i].tag == "Enemy")
             {
@@ -114,7 +114,7 @@ public class CrosshairSetter : MonoBehaviour
         PauseButton.CheckClick();
         if (enemyTarget != null)
         {
-            Crosshair crosshair = GetCrosshair((!(chosenUnit.parent != null)) ? chosenUnit : chosenUnit.parent);
+            Crosshair crosshair = GetCrosshair(chosenUnit.parent == null ? chosenUnit : chosenUnit.parent);
             if (crosshair == null)
             {
                 if (buttonTarget != null && buttonTarget.name == "PauseButton")

@@ -39,10 +39,10 @@ public class DamageDisplay : MonoBehaviour
 
     private void Start()
     {
-        Vector3 position = base.transform.position;
+        Vector3 position = transform.position;
         position.x *= ScreenInfo.WidthFactor;
-        base.transform.position = position;
-        textPos = base.transform.position;
+        transform.position = position;
+        textPos = transform.position;
         textPos.x += ScreenInfo.Width / 2f;
         textPos.y -= ScreenInfo.Height / 1.98f;
         UpdateValue();
@@ -102,7 +102,7 @@ public class DamageDisplay : MonoBehaviour
 
     public static void UpdateValue()
     {
-        if (!(_instance == null))
+        if (_instance != null)
         {
             float val = Bunker.Life / Bunker.MaxLife;
             UpdateRedIcon(val);

@@ -144,13 +144,13 @@ public class FlameGunOld : Gun
         }
 
         if (isReloading) {
-            float rt = nextShotIn / shotFreq;
-            if (rt < 0) {
+            float reloadProgress = nextShotIn / shotFreq;
+            if (reloadProgress < 0) {
                 if (reloading != null) reloading.HideReloading();
 
                 isReloading = false;
             } else if (reloading != null)
-                reloading.SetProgress(rt);
+                reloading.SetProgress(reloadProgress);
         }
     }
 
@@ -230,11 +230,11 @@ public class FlameGunOld : Gun
         else
         {
             recoilTime+=Time.deltaTime;
-            float cr = Mathf.Lerp(recoilAmount, 0, recoilTime / shotFreq);
+            float newRecoil = Mathf.Lerp(recoilAmount, 0, recoilTime / shotFreq);
 
             if (barrelTransform != null)
-                barrelTransform.Translate(recoilDirection * (cr - currentRecoil), Space.Self);
-            currentRecoil = cr;
+                barrelTransform.Translate(recoilDirection * (newRecoil - currentRecoil), Space.Self);
+            currentRecoil = newRecoil;
         }
     }
 

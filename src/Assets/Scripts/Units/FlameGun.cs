@@ -150,8 +150,8 @@ public class FlameGun : Gun
         }
 
         if (isReloading) {
-            float rt = nextShotIn / shotFreq;
-            if (rt < 0) {
+            float reloadProgress = nextShotIn / shotFreq;
+            if (reloadProgress < 0) {
                 if (reloading != null) reloading.HideReloading();
 
                 if (StateManager.CurrentState.Type() != StateManager.TUTORIAL)
@@ -159,7 +159,7 @@ public class FlameGun : Gun
 
                 isReloading = false;
             } else if (reloading != null)
-                reloading.SetProgress(rt);
+                reloading.SetProgress(reloadProgress);
         }
     }
 
@@ -244,11 +244,11 @@ public class FlameGun : Gun
         else
         {
             recoilTime+=Time.deltaTime;
-            float cr = Mathf.Lerp(recoilAmount, 0, recoilTime / shotFreq);
+            float newRecoil = Mathf.Lerp(recoilAmount, 0, recoilTime / shotFreq);
 
             if (barrelTransform != null)
-                barrelTransform.Translate(recoilDirection * (cr - currentRecoil), Space.Self);
-            currentRecoil = cr;
+                barrelTransform.Translate(recoilDirection * (newRecoil - currentRecoil), Space.Self);
+            currentRecoil = newRecoil;
         }
     }
 
