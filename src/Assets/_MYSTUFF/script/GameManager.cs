@@ -1124,7 +1124,7 @@ public class GameManager : MonoBehaviour, FSMState<StateManager> {
 
 #endregion
 	
-#region GETSErts
+#region GETTERS
 	
 	public static GameManager GetInstance() { return _instance; }
 	

@@ -57,11 +57,11 @@ public class UnitPopupState : FSMState<StateManager> {
 		TutorialObjects.UnitPopupText.renderer.enabled = true;
 		TutorialObjects.UnitPopupText.text = text.BreakText(25);
 
-		Vector3 _tmp = TutorialObjects.UnitPopupText.transform.position;
-		_tmp.x = -ScreenInfo.Width;
-		TutorialObjects.UnitPopupText.transform.position = _tmp;
-		_tmp.x = 0;
-		TutorialObjects.UnitPopupText.positionTo(0.5f, _tmp)
+		Vector3 pos = TutorialObjects.UnitPopupText.transform.position;
+		pos.x = -ScreenInfo.Width;
+		TutorialObjects.UnitPopupText.transform.position = pos;
+		pos.x = 0;
+		TutorialObjects.UnitPopupText.positionTo(0.5f, pos)
 			.setOnCompleteHandler(delegate(AbstractTween tween) {
 			});
 
@@ -147,9 +147,9 @@ public class UnitPopupState : FSMState<StateManager> {
 				u.sprite.alphaTo(0.5f, 0f);
 			}
 		}
-		Vector3 _tmp = TutorialObjects.UnitPopupText.transform.position;
-		_tmp.x = -ScreenInfo.Width;
-		TutorialObjects.UnitPopupText.positionTo(0.5f, _tmp)
+		Vector3 pos = TutorialObjects.UnitPopupText.transform.position;
+		pos.x = -ScreenInfo.Width;
+		TutorialObjects.UnitPopupText.positionTo(0.5f, pos)
 			.setOnCompleteHandler(delegate(AbstractTween tween) {
 				DestroyUnit(unit);
 				TutorialObjects.BunkerSM.transform.Translate(new Vector3(0, 0, -20));
