@@ -121,9 +121,9 @@ public class UIInAppItem: UIFadingButton
 			{
 				price.text = pric.ToString() + " " + currency;
 			}
-			catch(Exception xd)
+			catch(Exception e)
 			{
-				Debugger.Log("exc: " + xd);
+				Debugger.Log("exc: " + e);
 				string cur = Func.UnicodeToAscii(currency);
 				if(cur.Contains("?"))
 				{
@@ -331,15 +331,15 @@ public class UIInAppItem: UIFadingButton
 			
 			foreach(UIObject obj in children)
 			{
-				UITouchableSprite xd = obj as UITouchableSprite;
-				if(xd != null)
+				UITouchableSprite touchable = obj as UITouchableSprite;
+				if(touchable != null)
 				{
-					manager.removeElement(xd);
+					manager.removeElement(touchable);
 				}
-				UISprite yd = obj as UISprite;
-				if(yd != null)
+				UISprite sprite = obj as UISprite;
+				if(sprite != null)
 				{
-					manager.removeElement(yd);
+					manager.removeElement(sprite);
 				}
 			}
 			
@@ -374,8 +374,6 @@ public class UIInAppItem: UIFadingButton
 				obj.alphaTo(duration, target, ease);
 			}
 			
-			UIAnimation result = this.alphaTo(duration, target, ease);
-			
-			return result;
+			return this.alphaTo(duration, target, ease);
 		}
 }

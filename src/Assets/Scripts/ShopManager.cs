@@ -616,14 +616,14 @@ public class ShopManager : MonoBehaviour
 
 	private void _RefreshSlotIcons() {
 		for (int i = 0; i < slots.Length; i++) {
-			bool l = false;
+			bool locked = false;
 			if (!PlayerInfo.IsSlotUnlocked(slots[i].slotId)) {
 				if (SlotInfo.ShouldBeUnlocked(slots[i].slotId)) {
 					PlayerInfo.UnlockSlot(slots[i].slotId);
 					slots[i].EnableNew(true);
 				} else {
 					slots[i].SetIcon("locked");
-					l = true;
+					locked = true;
 				}
 			}
 			if (SlotInfo.UnlocksNow(slots[i].slotId) && PlayerInfo.GetRetries() <= 0) {
@@ -635,7 +635,7 @@ public class ShopManager : MonoBehaviour
 			if (item != null) {
 				slots[i].SetIcon(item.id);
 			}
-			else if (!l) {
+			else if (!locked) {
 				slots[i].SetIcon("none");
 			}
 

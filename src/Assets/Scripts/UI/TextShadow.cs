@@ -67,24 +67,24 @@ public class TextShadow : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        Color col1 = mainMat.color;
-        Color col2 = shadowMat.color;
+        Color mainCol = mainMat.color;
+        Color shadowCol = shadowMat.color;
         
         float brightnessThreshold = 0.15f;
         
-        if (col1.r <= brightnessThreshold && col1.g <= brightnessThreshold && col1.b <= brightnessThreshold) {
-            col2.r = INV_SHADOW_COLOR.r;
-            col2.g = INV_SHADOW_COLOR.g;
-            col2.b = INV_SHADOW_COLOR.b;
-            col2.a = INV_SHADOW_COLOR.a;
+        if (mainCol.r <= brightnessThreshold && mainCol.g <= brightnessThreshold && mainCol.b <= brightnessThreshold) {
+            shadowCol.r = INV_SHADOW_COLOR.r;
+            shadowCol.g = INV_SHADOW_COLOR.g;
+            shadowCol.b = INV_SHADOW_COLOR.b;
+            shadowCol.a = INV_SHADOW_COLOR.a;
         } else {
-            col2.r = SHADOW_COLOR.r;
-            col2.g = SHADOW_COLOR.g;
-            col2.b = SHADOW_COLOR.b;
-            col2.a = SHADOW_COLOR.a;
+            shadowCol.r = SHADOW_COLOR.r;
+            shadowCol.g = SHADOW_COLOR.g;
+            shadowCol.b = SHADOW_COLOR.b;
+            shadowCol.a = SHADOW_COLOR.a;
         }
 
-        shadowMat.color = col2;
+        shadowMat.color = shadowCol;
     }
     
     // Update is called once per frame

@@ -851,9 +851,9 @@ public class UIShopItem : UIFadingButton
 	
 	public void AlphaTo(float target)
 	{
-		Color cc = color;
-		cc.a = target;
-		color = cc;
+		Color col = color;
+		col.a = target;
+		color = col;
 		
 		foreach(UIObject c in children)
 		{
@@ -874,9 +874,9 @@ public class UIShopItem : UIFadingButton
 			}
 			else
 			{	
-				Color ccc = c.color;
-				ccc.a = target;
-				c.color = ccc;
+				Color childColor = c.color;
+				childColor.a = target;
+				c.color = childColor;
 			}
 		}
 	}
@@ -905,9 +905,7 @@ public class UIShopItem : UIFadingButton
 			}
 		}
 		
-		UIAnimation anim = alphaTo(duration, target, ease);
-		
-		return anim;
+		return alphaTo(duration, target, ease);
 	}
 	
 	void OnDestroy()
